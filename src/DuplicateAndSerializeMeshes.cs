@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no behaviour; attaching it changes nothing.
+/// </summary>
+public class DuplicateAndSerializeMeshes : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
