@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class HitSoundScript : MonoBehaviour 
 { 
-	private AudioClip sound_land;  
+	public AudioClip sound_land;  
 	private float pitch_random;  
 	private float impact_threshold = 1.0f;  
 	private float base_volume = 2.0f; 

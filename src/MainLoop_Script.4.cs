@@ -5,7 +5,6 @@ using UnityEngine;
 public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 
 	//----------------------------------
-	public static bool practiceMode = false;
 	
 	//---------------------------------------------------------
 	private void renderMainMenu() {

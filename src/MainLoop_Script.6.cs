@@ -45,7 +45,7 @@ public partial class MainLoop_Script : MonoBehaviour
 			PlayMenuSound (sound_menuBack, 1.0f, opt_sound_vol * menuClickVolMult);
 			StopSpinCam ();
 			SaveSettings ();
-			ChangeGameState (gameState.MAIN);
+			ChangeGameState (0);
 			return;
 		}
 		
@@ -779,7 +779,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		{
 			PlayMenuSound (sound_menuAccept, 1.0f, opt_sound_vol * menuClickVolMult);
 			
-			ChangeGameState(gameState.HELP);
+			ChangeGameState(12);
 		}
 		drawRect = new Rect (windowRect.width*8.0f/20.0f - xb/2, drawy, xb, yb);
 		if (GUI.Button (drawRect, "Reset", customButS))

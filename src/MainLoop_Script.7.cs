@@ -576,7 +576,7 @@ public partial class MainLoop_Script : MonoBehaviour {
             PlayMenuSound(sound_menuBack, 1f, opt_sound_vol * menuClickVolMult);
             StopSpinCam();
             SaveSettings();
-            ChangeGameState( GAME_STATE.STATE_MENU );
+            ChangeGameState( 0 );
             return;
         }
     }
@@ -590,7 +590,7 @@ public partial class MainLoop_Script : MonoBehaviour {
             PlayMenuSound(sound_menuBack, 1f, opt_sound_vol * menuClickVolMult);
             StopSpinCam();
             SaveSettings();
-            ChangeGameState( GAME_STATE.STATE_MENU );
+            ChangeGameState( 0 );
             return;
         }
     }
@@ -637,7 +637,7 @@ public partial class MainLoop_Script : MonoBehaviour {
             DB_clearWait();
             if( dw ){ PlayMenuSound(sound_menuBack, 1f, opt_sound_vol * menuClickVolMult); }
             StopSpinCam();
-            ChangeGameState( GAME_STATE.STATE_MENU );
+            ChangeGameState( 0 );
             return;
         }
     }

@@ -259,9 +259,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 		
 		int clicks=0;
 		if (androidPhone){
-			clicks = quickBut2(icon_googlePlay, icon_googlePlay, butX,butY,0.45f,0.45f);   // play google pad
+			clicks = quickBut2(icon_googlePlay, icon_googlePlay, butX,butY,0.45f,0.45f,false,true);   // play google pad
 		}	else {
-			clicks = quickBut2(icon_gameCenter, icon_gameCenter, butX,butY,0.45f,0.45f);
+			clicks = quickBut2(icon_gameCenter, icon_gameCenter, butX,butY,0.45f,0.45f,false,true);
 		}
 		if ((clicks&(4))==(4)){
 			if (canUseGameCenter || canUsePlayServices) {
@@ -388,9 +388,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 		
 		int clicks=0;
 		if (androidPhone){
-			clicks = quickBut2(icon_googlePlay, icon_googlePlay, butX,butY,0.45f,0.45f);   // play google pad
+			clicks = quickBut2(icon_googlePlay, icon_googlePlay, butX,butY,0.45f,0.45f,false,true);   // play google pad
 		}	else {
-			clicks = quickBut2(icon_gameCenter, icon_gameCenter, butX,butY,0.45f,0.45f);
+			clicks = quickBut2(icon_gameCenter, icon_gameCenter, butX,butY,0.45f,0.45f,false,true);
 		}
 		if ((clicks&(4))==(4)){
 			if (canUseGameCenter || canUsePlayServices) {
@@ -1007,8 +1007,8 @@ public partial class MainLoop_Script : MonoBehaviour {
 		leadboardWorstTime = Mathf.Min(worstTime, 600);
 		leadboardCutOffTime = leadboardWorstTime;
 		
-		// The cut-off stays at 600 while scoreList holds fewer than 100 entries.
-		if   (scoreList.Count<100) {
+		// The cut-off stays at 600 while the list received holds fewer than 100 entries.
+		if   (scores.Count<100) {
 			leadboardCutOffTime = 600;			
 		}	
 		

@@ -2,7 +2,6 @@ using UnityEngine;
 
 // ***** iOS integration *****
 using UnityEngine.Advertisements;
-using UnityEngine.SocialPlatforms;
 
 
 /// <summary>
@@ -184,9 +183,41 @@ public class PLUGINS : MonoBehaviour
 
 	void OnEnable()
 	{
+		// billing results go to the game's handlers (MainLoop_Script.m)
+		GoogleIABManager.queryInventorySucceededEvent += iabGotProducts;
+		GoogleIABManager.queryInventoryFailedEvent += iabNoProducts;
+		GoogleIABManager.purchaseSucceededEvent += iabPurchaseOK;
+		GoogleIABManager.purchaseFailedEvent += iabPurchaseFail;
+		GoogleIABManager.purchaseCancelledEvent += iabPurchaseCancel;
 	}
 	void OnDisable()
 	{
+		GoogleIABManager.queryInventorySucceededEvent -= iabGotProducts;
+		GoogleIABManager.queryInventoryFailedEvent -= iabNoProducts;
+		GoogleIABManager.purchaseSucceededEvent -= iabPurchaseOK;
+		GoogleIABManager.purchaseFailedEvent -= iabPurchaseFail;
+		GoogleIABManager.purchaseCancelledEvent -= iabPurchaseCancel;
+	}
+
+	void iabGotProducts( System.Collections.Generic.List<GoogleSkuInfo> skus ){
+		Debug.Log ("billing: got products " + skus.Count);
+		if( MainLoop_Script.m != null ) MainLoop_Script.m.OnGotProducts(skus);
+	}
+	void iabNoProducts( string error ){
+		Debug.Log ("billing: no products, " + error);
+		if( MainLoop_Script.m != null ) MainLoop_Script.m.NoProducts();
+	}
+	void iabPurchaseOK( string productID ){
+		Debug.Log ("billing: purchase OK " + productID);
+		if( MainLoop_Script.m != null ) MainLoop_Script.m.OnPurchaseOK(productID);
+	}
+	void iabPurchaseFail( string error ){
+		Debug.Log ("billing: purchase failed, " + error);
+		if( MainLoop_Script.m != null ) MainLoop_Script.m.OnPurchaseFail();
+	}
+	void iabPurchaseCancel( string productID ){
+		Debug.Log ("billing: purchase cancelled " + productID);
+		if( MainLoop_Script.m != null ) MainLoop_Script.m.OnPurchaseCancel();
 	}
 
 	void loadImportedMusic(){

@@ -124,7 +124,6 @@ public class mySprite : MonoBehaviour
 			case spriteType.sprite_dust:
 				width=0.6f+(Random.value*0.6f);
 				height=width;
-				sm.SetBillboarded(spr);
 				break;
 
             case spriteType.sprite_ripple_touch:
@@ -134,6 +133,7 @@ public class mySprite : MonoBehaviour
 				break;
         }
         spr = sm.AddSprite(gameObject, width, height, atlasXY, atlasWH, billboard);
+        if (type == spriteType.sprite_dust) sm.SetBillboarded(spr);
 		
 		transform.position=posn;
 		transform.rotation=Quaternion.Euler(0.0f,0.0f,ang);

@@ -1,0 +1,16 @@
+using System.Linq;
+using Xunit;
+
+// Job 1: the start, the main menu and the demo checks.
+public class StartTests {
+	[Fact]
+	public void StartShowsTheMainMenu() {
+		using var g = new Game();
+		g.WaitMenu();
+		var texts = g.Gui().Select(i => i.text).ToList();
+		foreach (string row in new[] { "menuTitleLogo", "Race", "icon_ghost", "LeaderBoard", "Practice Stage 1", "icon_up", "icon_dn", "icon_googlePlay", "Garage", "Achievements", "Options", "More Games" })
+			Assert.Contains(row, texts);
+		Assert.Equal(0, g.GameState);
+		Assert.Equal("aGenTrack", g.State()["scene"]);
+	}
+}
