@@ -10,9 +10,9 @@ static class Scenes {
 		string[] layers = LayerMask.layerNames;
 		layers[3] = "Vehicle"; layers[8] = "Trees"; layers[9] = "Rocks"; layers[10] = "Props"; layers[11] = "Sky";
 		layers[13] = "Terrain"; layers[14] = "Car"; layers[15] = "Walls";
-		Engine.AddScene("splash", Splash);
-		Engine.AddScene("aGenTrack", Track);
-		Engine.AddScene("viewer", Viewer);
+		Engine.AddScene("splash", Inspector.With(Splash));
+		Engine.AddScene("aGenTrack", Inspector.With(Track));
+		Engine.AddScene("viewer", Inspector.With(Viewer));
 	}
 
 	// ---- placeholders
@@ -203,7 +203,7 @@ static class Scenes {
 		trackGenerator.sections[] cycle = { trackGenerator.sections.valley, trackGenerator.sections.valley_slight,
 			trackGenerator.sections.valley_humpFloor, trackGenerator.sections.valley_slight_dipFloor,
 			trackGenerator.sections.dropRight_verge, trackGenerator.sections.valley, trackGenerator.sections.valley_bumpy_edges,
-			trackGenerator.sections.dropLeft_verge, trackGenerator.sections.valley_slight_humpFloor, trackGenerator.sections.flatBumpyRocky };
+			trackGenerator.sections.dropLeft_verge, trackGenerator.sections.valley_slight_humpFloor, trackGenerator.sections.valley_dipFloor };
 		Material gravel = Mat("gravel road"), tarmac = Mat("tarmac road"), ice = Mat("icey snow road");
 		tg.crossSect = new trackGenerator.sections[N];
 		tg.segmentMaterial = new Material[N];
@@ -251,7 +251,8 @@ static class Scenes {
 		return Engine.Asset(g);
 	}
 
-	// checkpoints every 10 segments, the finish after the last segment, water beside the last segments,
+	// checkpoints every 10 segments, the finish at the end of the last segment with a run-off, a wall behind the start,
+	// water below the drop beside the last segments,
 	// and a few objects that snap to the track
 	static void TrackObjects(trackGenerator tg) {
 		Transform root = new GameObject("a-gen-track-objects").transform;
@@ -265,6 +266,12 @@ static class Scenes {
 		GameObject fin = Shape("Finish", tg.endPos[N - 1] - tg.endFace[N - 1] * 5 + Vector3.up * 4, root, "finish", new Vector3(80, 16, 2), 2, true);
 		fin.transform.rotation = Quaternion.LookRotation(tg.endFace[N - 1]);
 		fin.tag = "Finish";
+		Shape("start wall", tg.startPos[0] - tg.startFace[0] * 4 + Vector3.up * 3, root, "wall", new Vector3(120, 12, 2), 15, false).transform.rotation = Quaternion.LookRotation(tg.startFace[0]);
+		GameObject runoff = Shape("runoff", tg.endPos[N - 1] + tg.endFace[N - 1] * 100 + Vector3.down, root, "gravel runoff", new Vector3(120, 2, 200), 13, false);
+		runoff.transform.rotation = fin.transform.rotation;
+		GameObject wall = Shape("end wall", runoff.transform.position, runoff.transform, "wall", new Vector3(120, 10, 2), 15, false);
+		wall.transform.localPosition = new Vector3(0, 3, 100);
+		wall.transform.localRotation = Quaternion.identity;
 		Vector3 mid = tg.startPos[N - 3];
 		Vector3 right = new Vector3(tg.startFace[N - 3].z, 0, -tg.startFace[N - 3].x);
 		GameObject water = Shape("Water", mid + right * 70 + Vector3.down * 25, root, "water", new Vector3(80, 4, 300), 4, true);

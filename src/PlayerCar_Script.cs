@@ -86,7 +86,7 @@ public class PlayerCar_Script : MonoBehaviour {
 	int playFrameCount;
 	float ghostSpin;
 	
-	int currSeg, streamSeg;
+	int currSeg, streamSeg, lastCheck = -1;
 	float wrongTime, crashTimer, stuckTime, shiftSm, lastFwdSpeed, lastGas;
 	bool inAir;
 	Vector3 takeOffPos;
@@ -108,6 +108,8 @@ public class PlayerCar_Script : MonoBehaviour {
 			GameObject go = GameObject.Find("GhostCar");
 			if(go != null) ghostCar = go.GetComponent<GhostCar>();
 		}
+		if(ghostCar != null && ghostCar.rigidbody != null)
+			ghostCar.rigidbody.isKinematic = true;		// the ghost only moves along the recording
 		plySpoil = GameObject.Find("PlayerCarSpoiler");
 		
 		string[] wheelNames = { "FrontLeftWheelCollider", "FrontRightWheelCollider", "BackLeftWheelCollider", "BackRightWheelCollider" };
@@ -333,7 +335,7 @@ public class PlayerCar_Script : MonoBehaviour {
 		wheels[0].motorTorque = wheels[1].motorTorque = motor*(1f - rear)*0.5f;
 		wheels[2].motorTorque = wheels[3].motorTorque = eBrakeOn ? 0f : motor*rear*0.5f;
 		wheels[0].brakeTorque = wheels[1].brakeTorque = brake;
-		wheels[2].brakeTorque = wheels[3].brakeTorque = eBrakeOn ? eBrakeTorque : brake*0.7f;
+		wheels[2].brakeTorque = wheels[3].brakeTorque = eBrakeOn ? eBrakeTorque*(0.5f + gameManager.mod_brake) : brake*0.7f;
 		float steerMax = Mathf.Lerp(maxSteer, maxSteerFast, Mathf.Abs(fwdSpeed)/45f);
 		wheels[0].steerAngle = wheels[1].steerAngle = steer*steerMax;
 		
@@ -415,8 +417,9 @@ public class PlayerCar_Script : MonoBehaviour {
 		RaycastHit hit;
 		int mask = ~((1 << 4) | (1 << 14));
 		if(Physics.Raycast(transform.position + Vector3.up*2f, -Vector3.up, out hit, 40f, mask)) {
+			// a few segments on at most (cut corners), not a fall onto a lower bend
 			trackSegment seg = hit.collider.GetComponent<trackSegment>();
-			if(seg != null && seg.segId != currSeg) {
+			if(seg != null && seg.segId != currSeg && Mathf.Abs(seg.segId - currSeg) <= 3) {
 				currSeg = seg.segId;
 				minHi = seg.minRoadHeight;
 				streamObjects();
@@ -474,7 +477,7 @@ public class PlayerCar_Script : MonoBehaviour {
 			inAir = false;
 			Vector3 d = transform.position - takeOffPos;
 			d.y = 0f;
-			if(d.sqrMagnitude > jumpDist && transform.up.y > 0.5f) {
+			if(d.sqrMagnitude > jumpDist && transform.up.y > 0.5f && crashTimer <= 0f) {
 				jumpDist = d.sqrMagnitude;
 				Debug.Log("JUMP " + Mathf.Sqrt(jumpDist) + "m");
 			}
@@ -580,7 +583,6 @@ public class PlayerCar_Script : MonoBehaviour {
 	
 	// put the car down, frozen until unFreezeRigidBody() at the start of the race
 	void placeCar(Vector3 pos, Quaternion rot, int seg) {
-		for(int q=0;q<segCount();q++) Debug.Log("TEMPDUMP "+q+" "+getSeg(q).startPos.x+" "+getSeg(q).startPos.y+" "+getSeg(q).startPos.z);
 		rigidbod.velocity = Vector3.zero;
 		rigidbod.angularVelocity = Vector3.zero;
 		rigidbod.isKinematic = true;
@@ -602,6 +604,7 @@ public class PlayerCar_Script : MonoBehaviour {
 		wrongTime = crashTimer = stuckTime = shiftSm = lastFwdSpeed = 0f;
 		inAir = false;
 		raceStep = 0;
+		lastCheck = -1;
 		if(gameManager != null) {
 			gameManager.wrongWayTimer = 0f;
 			if(gameManager.camra != null) gameManager.camra.setFellCam(false);
@@ -690,7 +693,6 @@ public class PlayerCar_Script : MonoBehaviour {
 		
 		ghostCar.transform.position = framePos(0);
 		ghostCar.setupGhostModel(gameManager.mod_kit, ghostCar.transform.position, Quaternion.Euler(0f, 226.6f, 0f));
-		ghostCar.rigidbody.isKinematic = true;
 		if(ghostCar.currModel != null) {
 			CarScript cs = ghostCar.currModel.GetComponentInChildren<CarScript>();
 			if(cs != null) ghostCar.currModel.transform.localPosition = cs.inCarOffset;
@@ -810,7 +812,8 @@ public class PlayerCar_Script : MonoBehaviour {
 		
 		if(obj.gameObject.tag == "CheckPoint") {
 			checkPointScript cps = obj.GetComponent<checkPointScript>();
-			if(cps != null) {
+			if(cps != null && cps.checkPointID != lastCheck) {
+				lastCheck = cps.checkPointID;
 				Debug.Log("checkpoint - player " + cps.checkPointID);
 				gameManager.checkPoint(true, cps.checkPointID, obj.gameObject);
 			}

@@ -210,7 +210,7 @@ public static class Engine {
 
 	static void CallStart(MonoBehaviour b) {
 		b.started = true;
-		Call(b, "Start", null);
+		if (!b.doomed) Call(b, "Start", null);
 	}
 
 	static void RunPass(string message) {
@@ -367,6 +367,7 @@ public static class Engine {
 	static readonly List<PendingDestroy> destroyQueue = new List<PendingDestroy>();
 	internal static void QueueDestroy(Object obj, float delay) {
 		destroyQueue.Add(new PendingDestroy { obj = obj, at = time + delay });
+		if (delay <= 0f) obj.doomed = true;
 	}
 	static void RunDestroys() {
 		foreach (PendingDestroy d in destroyQueue.ToArray())

@@ -11,6 +11,7 @@ public class Object {
 	int instanceId = nextId++;
 	string objName = "";
 	internal bool destroyed;
+	internal bool doomed;	// destroyed at the end of this frame: gets no Start
 
 	public string name { get { return GetName(); } set { SetName(value); } }
 	internal virtual string GetName() { return objName; }

@@ -19,12 +19,13 @@ public static class Physics {
 	static float[] bmin = new float[0], bmax = new float[0];	// static colliders' world bounds, 3 floats each
 	static int boundsEpoch = -1;
 
-	// Lists follow the live set; static shapes are re-read once per epoch (frame, step or world change).
+	// Lists follow the live set; static shapes are re-read once per epoch (a new frame, a change of the
+	// live set or of a collider's shape); colliders on a rigidbody are re-read on every use.
 	static void Sync() {
 		if (lastWorld != Engine.worldVersion) {
 			lastWorld = Engine.worldVersion; epoch++;
 			var cl = new List<Collider>(); var wl = new List<WheelCollider>();
-			bodyCols.Clear(); triggers.Clear();
+			bodyCols.Clear();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) {
 				Collider c = (Collider)o;
 				if (c is WheelCollider w) wl.Add(w); else cl.Add(c);
@@ -139,14 +140,14 @@ public static class Physics {
 	}
 	static readonly List<Contact> contacts = new List<Contact>();
 	static readonly Dictionary<long, Collision> touching = new Dictionary<long, Collision>();
-	static Dictionary<long, Collider[]> lastTouch = new Dictionary<long, Collider[]>(), nowTouch = new Dictionary<long, Collider[]>();
+	static readonly Dictionary<long, Collider[]> lastTouch = new Dictionary<long, Collider[]>();
 	static Dictionary<long, Collider[]> lastTrig = new Dictionary<long, Collider[]>(), nowTrig = new Dictionary<long, Collider[]>();
 	static readonly Dictionary<Rigidbody, int> groundedCount = new Dictionary<Rigidbody, int>();
 
 	internal static void Simulate(float dt) {
 		if (dt <= 0f) return;
-		epoch++; Sync();
-		touching.Clear(); nowTouch.Clear(); nowTrig.Clear();
+		Sync();
+		touching.Clear(); nowTrig.Clear();
 
 		// wheels: find the ground, then push the bodies
 		groundedCount.Clear();

@@ -51,7 +51,7 @@ public class Collider : Component {
 	public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 	// caches, keyed on this instance's id so a memberwise copy rebuilds its own
-	internal int cacheId, cacheStamp = -1, rbVersion = -1;
+	internal int cacheId, cacheStamp = -1, rbVersion = -1, rbId;
 	internal Rigidbody cacheRb;
 	internal Vector3 cPos, cScale;
 	internal Quaternion cRot;
@@ -59,13 +59,13 @@ public class Collider : Component {
 
 	public Rigidbody attachedRigidbody {
 		get {
-			if (rbVersion != Engine.worldVersion || cacheId != GetInstanceID() || (cacheRb is object && !cacheRb)) {
+			if (rbVersion != Engine.worldVersion || rbId != GetInstanceID() || (cacheRb is object && !cacheRb)) {
 				cacheRb = null;
 				for (Transform t = transform; t != null; t = t.parent) {
 					Rigidbody rb = t.GetComponent<Rigidbody>();
 					if (rb != null) { cacheRb = rb; break; }
 				}
-				rbVersion = Engine.worldVersion;
+				rbVersion = Engine.worldVersion; rbId = GetInstanceID();
 			}
 			return cacheRb;
 		}
@@ -85,7 +85,7 @@ public class Collider : Component {
 	}
 
 	// Brings the world shape up to date; static colliders re-read their transform once per epoch
-	// (a new frame, a physics step, a change of the live set or of a collider's shape).
+	// (a new frame, a change of the live set or of a collider's shape); forced for colliders that move.
 	internal void Refresh(bool force) {
 		int id = GetInstanceID();
 		if (!force && cacheStamp == Physics.epoch && cacheId == id && !ShapeDirty()) return;

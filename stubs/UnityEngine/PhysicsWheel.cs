@@ -24,8 +24,11 @@ public class WheelCollider : Collider {
 		return grounded;
 	}
 
-	internal Vector3 wCenter;
+	internal Vector3 wCenter, cCenter;
+	internal float cRadius;
+	internal override bool ShapeDirty() { return center != cCenter || radius != cRadius; }
 	internal override void Rebuild() {
+		cCenter = center; cRadius = radius;
 		wCenter = WorldPoint(center);
 		wBounds = new Bounds(wCenter, Vector3.one * (2f * radius));
 	}
