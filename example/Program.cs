@@ -78,6 +78,13 @@ static class Program {
 				+ " upY=" + m.playerCar.transform.up.y.ToString("0.00") + " rolled=" + m.playerCar.rolledOver + " crashed=" + m.playerCar.crashedOut
 				+ " sound=" + MainLoop_Script.opt_sound_vol.ToString("0.00") + " music=" + MainLoop_Script.opt_music_vol.ToString("0.00") + " steer=" + MainLoop_Script.opt_digital
 				+ " autogas=" + m.opt_autogas + " joypad=" + MainLoop_Script.opt_joypad + " kit=" + m.mod_kit + " hue=" + m.mod_hue.ToString("0.00") + " bright=" + m.mod_bright.ToString("0.00");
+			// the sprites batched in the sprite manager's mesh, and the first one's corner and alpha
+			Mesh sm = GameObject.Find("SpriteManager").GetComponent<MeshFilter>().sharedMesh;
+			s += " sprites=" + (sm == null ? 0 : sm.vertexCount / 4);
+			if (sm != null && sm.vertexCount > 0) {
+				Vector3 v = sm.vertices[0];
+				s += " sprite0=" + v.x.ToString("0.00") + "," + v.y.ToString("0.00") + "," + v.z.ToString("0.00") + "," + sm.colors[0].a.ToString("0.00");
+			}
 		}
 		Camera c = Camera.main;
 		if (c != null) {

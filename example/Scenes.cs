@@ -3,7 +3,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-static class Scenes {
+public static class Scenes {
 	const int N = 150;	// track segments
 
 	public static void Add() {
