@@ -51,7 +51,9 @@ static class Program {
 		case "load": Engine.LoadScene(a[1]); break;
 		case "gui":
 			foreach (GUIItem g in GUI.drawn)
-				Console.WriteLine(g.kind + " " + (int)g.rect.x + " " + (int)g.rect.y + " " + (int)g.rect.width + " " + (int)g.rect.height + " " + (g.text ?? "").Replace("\n", "\\n"));
+				Console.WriteLine(g.kind + " " + (int)g.rect.x + " " + (int)g.rect.y + " " + (int)g.rect.width + " " + (int)g.rect.height
+					+ (a.Length > 1 && a[1] == "colors" ? " " + g.textColor.r.ToString("0.00") + "," + g.textColor.g.ToString("0.00") + "," + g.textColor.b.ToString("0.00") + "," + g.textColor.a.ToString("0.00") : "")
+					+ " " + (g.text ?? "").Replace("\n", "\\n"));
 			break;
 		case "state": Console.WriteLine(State()); break;
 		case "quit": return false;
@@ -78,13 +80,12 @@ static class Program {
 				+ " upY=" + m.playerCar.transform.up.y.ToString("0.00") + " rolled=" + m.playerCar.rolledOver + " crashed=" + m.playerCar.crashedOut
 				+ " sound=" + MainLoop_Script.opt_sound_vol.ToString("0.00") + " music=" + MainLoop_Script.opt_music_vol.ToString("0.00") + " steer=" + MainLoop_Script.opt_digital
 				+ " autogas=" + m.opt_autogas + " joypad=" + MainLoop_Script.opt_joypad + " kit=" + m.mod_kit + " hue=" + m.mod_hue.ToString("0.00") + " bright=" + m.mod_bright.ToString("0.00");
-			// the sprites batched in the sprite manager's mesh, and the first one's corner and alpha
-			Mesh sm = GameObject.Find("SpriteManager").GetComponent<MeshFilter>().sharedMesh;
-			s += " sprites=" + (sm == null ? 0 : sm.vertexCount / 4);
-			if (sm != null && sm.vertexCount > 0) {
-				Vector3 v = sm.vertices[0];
-				s += " sprite0=" + v.x.ToString("0.00") + "," + v.y.ToString("0.00") + "," + v.z.ToString("0.00") + "," + sm.colors[0].a.ToString("0.00");
-			}
+			// the ghost car's place, and the split time (text, colour r,g,b) while it shows in a race
+			Vector3 gp = GameObject.Find("GhostCar").transform.position;
+			s += " ghostPos=" + gp.x.ToString("0.00") + "," + gp.y.ToString("0.00") + "," + gp.z.ToString("0.00");
+			foreach (GUIItem g in GUI.drawn)
+				if (MainLoop_Script.gameState == 2 && g.kind == "Label" && (g.text ?? "").Length > 1 && "+-".Contains(g.text[0]) && g.color != Color.black)
+					s += " split=" + g.text + "," + g.color.r.ToString("0") + "," + g.color.g.ToString("0") + "," + g.color.b.ToString("0");
 		}
 		Camera c = Camera.main;
 		if (c != null) {

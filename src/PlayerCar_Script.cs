@@ -89,7 +89,7 @@ public class PlayerCar_Script : MonoBehaviour {
 	int currSeg, streamSeg, lastCheck = -1;
 	float wrongTime, crashTimer, stuckTime, shiftSm, lastFwdSpeed, lastGas;
 	bool inAir;
-	Vector3 takeOffPos;
+	Vector3 takeOffPos, stuckPos;
 	
 	void Awake () {
 		m = this;
@@ -489,9 +489,12 @@ public class PlayerCar_Script : MonoBehaviour {
 			return;
 		}
 		
-		// stuck on its roof or side
-		if(transform.up.y < 0.3f && vel.magnitude < 1f) stuckTime += dt;
-		else stuckTime = 0f;
+		// stuck on its roof or side, or wedged (upright or tilted) with the gas on: not 2 m on in 6 sec
+		if((transform.up.y < 0.3f || gameManager.input_gas_lag > 0.1f) && (transform.position - stuckPos).sqrMagnitude < 4f) stuckTime += dt;
+		else {
+			stuckTime = 0f;
+			stuckPos = transform.position;
+		}
 		
 		bool fell = transform.position.y < minHi - 15f && gameManager.resetFall;
 		if(fell || stuckTime > 6f) {

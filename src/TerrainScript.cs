@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// sits on TERRAIN_DevilsPeak, tells the wheels what kind of terrain this is
+// sits on the scene's terrain object, tells the wheels what kind of terrain this is
 public class TerrainScript : MonoBehaviour {
 	
 	public bool iOS_terrain = true;		// simple mesh terrain, no splat alphamaps to read grip from

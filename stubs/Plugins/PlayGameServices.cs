@@ -83,9 +83,6 @@ public static class PlayGameServices
 		return new GPGPlayerInfo { name = playerName, playerId = playerName, title = "" };
 	}
 
-	// Host side: puts another player's score on a leaderboard (kept only if better).
-	public static void hostScore(string leaderboardId, string name, long score) { keep(leaderboardId, name, score); }
-
 	static void keep(string lb, string name, long score)
 	{
 		if (!boards.ContainsKey(lb)) boards[lb] = new Dictionary<string, GPGScore>();

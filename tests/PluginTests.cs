@@ -1,0 +1,227 @@
+// Jobs 7 (garage purchase path), 8 (achievements), 9 (leaderboard list), 13 (ads), 14 (joypad and iCade), and the purchase, score and ad rules under them.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class PluginTests {
+	// drags the garage list up until the row with that name is on screen
+	static void ScrollTo(Game g, string row) {
+		for (int i = 0; i < 4 && g.Gui().All(t => t.text != row || t.y > 600); i++) {
+			g.Do("hold 300 700"); g.Do("frames 2");
+			for (int y = 650; y >= 250; y -= 50) { g.Do("hold 300 " + y); g.Do("frames 1"); }
+			g.Do("release"); g.Do("frames 2");
+		}
+	}
+
+	// the button drawn in the row whose label is that name
+	static Game.Item RowButton(Game g, string row) {
+		var items = g.Gui();
+		var label = items.Last(t => t.kind == "Label" && t.text == row);
+		return items.First(t => t.kind == "Button" && t.y >= label.y && t.y < label.y + label.h);
+	}
+
+	// steers with the arrow keys toward the track ahead until the race ends; reverses out (e-brake when stopped)
+	// of anything it sticks on; holds the speed under 50 when slow
+	static int Drive(Game g, float seconds, bool slow = false) {
+		string held = null;
+		int stuck = 0, tries = 0;
+		for (int f = 0; f < seconds * 30; f += 6) {
+			var s = g.State();
+			if (s["state"] != "1" && s["state"] != "2" && s["state"] != "8") break;
+			float turn = float.Parse(s["turn"], CultureInfo.InvariantCulture), speed = float.Parse(s["speed"], CultureInfo.InvariantCulture);
+			stuck = s["state"] == "2" && Math.Abs(speed) < 3 ? stuck + 1 : 0;
+			if (stuck >= 5) turn = tries++ % 2 == 0 ? -turn : turn;
+			string want = stuck < 5 && int.Parse(s["seg"]) >= 148 ? null : turn < -4 ? "LeftArrow" : turn > 4 ? "RightArrow" : null;
+			if (want != held) {
+				if (held != null) g.Do("key " + held + " up");
+				if (want != null) g.Do("key " + want + " down");
+				held = want;
+			}
+			if (stuck >= 5) { g.Do("key Space down"); g.Do("seconds 3"); stuck = 0; f += 90; }
+			g.Do("key Space " + (slow && speed > 50 ? "down" : "up"));
+			g.Do("frames 6");
+		}
+		if (held != null) g.Do("key " + held + " up");
+		return g.GameState;
+	}
+
+	// speed and sideways position after the given seconds
+	static (float speed, float x) After(Game g, string secs) {
+		g.Do("seconds " + secs);
+		var s = g.State();
+		return (float.Parse(s["speed"], CultureInfo.InvariantCulture), float.Parse(s["pos"].Split(',')[0], CultureInfo.InvariantCulture));
+	}
+
+	// starts a race, pauses it (O key) and stops it from the pause menu
+	static void StopARace(Game g) {
+		g.Tap("Race");
+		g.Do("seconds 5");
+		g.Do("key O down"); g.Do("frames 2"); g.Do("key O up");
+		g.Tap("icon_stop");
+	}
+
+	// Practice Stage 3 (from segment 139 to the finish) driven to its finish screen, then back to the menu
+	static void Practice3(Game g, bool slow = false) {
+		while (g.State()["practiceStage"] != "2") g.Tap("icon_up");
+		g.Tap("Practice Stage 3");
+		Assert.True(Drive(g, 150, slow) == 3, g.Do("state")[0]);
+		g.Do("seconds 6");
+		g.Tap("icon_stop");
+		g.WaitMenu();
+	}
+
+	[Fact]
+	public void GarageBuyAsksBillingAndShowsPurchaseFailed_LockedItemAsksForACar() {
+		using var g = new Game();
+		g.WaitMenu();
+		g.Tap("Garage");
+		Assert.Equal(7, g.GameState);
+		g.TapAt(RowButton(g, "Spoiler"));
+		Assert.True(g.Shows("Buy a car to unlock"));
+		ScrollTo(g, "Car Kit 1");
+		g.TapAt(RowButton(g, "Car Kit 1"));
+		Assert.Contains("GoogleIAB stand-in: purchaseProduct 6809", g.log);
+		Assert.True(g.Shows("Purchase Failed."));
+		Assert.Equal("0", g.State()["kit"]);
+	}
+
+	[Fact]
+	public void PurchaseFailureShowsForThreeSeconds_NothingOwnedAndDownHillStaysLocked() {
+		using var g = new Game();
+		g.WaitMenu();
+		g.Tap("Garage");
+		ScrollTo(g, "Car Kit 1");
+		g.TapAt(RowButton(g, "Car Kit 1"));
+		g.Do("seconds 2.5");
+		Assert.True(g.Shows("Purchase Failed."));
+		g.Do("seconds 1");
+		Assert.False(g.Shows("Purchase Failed."));
+		Assert.Equal("icon_purchase", RowButton(g, "Car Kit 1").text);
+		g.Tap("iconStoreExit");
+		Assert.Equal(0, g.GameState);
+		Assert.False(g.Prefs().ContainsKey("Car Kit 1"));
+		Assert.Equal("Practice Stage 1", g.Gui().Single(t => t.text.StartsWith("Practice")).text);
+		g.Tap("icon_up"); g.Tap("icon_up"); g.Tap("icon_up");
+		g.Tap("Down-Hill Mayhem");
+		Assert.Equal(0, g.GameState);
+	}
+
+	[Fact]
+	public void AchievementsListNamesWithUnknownIconsUntilEarned() {
+		using var g = new Game();
+		g.WaitMenu();
+		g.Tap("Achievements");
+		Assert.Equal(9, g.GameState);
+		var texts = g.Gui().Select(t => t.text).ToList();
+		foreach (string name in new[] { "First Finish", "No Brakes", "Ghost Buster", "Big Air" })
+			Assert.Contains(name, texts);
+		Assert.DoesNotContain(texts, t => t.StartsWith("achievIcon"));
+		Assert.Contains("achievUnknown", texts);
+		g.Tap("icon_googlePlay");
+		Assert.Contains("PlayGameServices stand-in: would show achievements ", g.log);
+	}
+
+	[Fact]
+	public void RaceFinishPostsScoreAndAchievement_LeaderboardListsThePlayerInGreen() {
+		using var g = new Game(null, "PLAYER_NAME", "Tester");
+		g.WaitMenu();
+		g.Tap("Race");
+		Assert.True(Drive(g, 600) == 3, g.Do("state")[0]);
+		g.Do("seconds 6");
+		g.Tap("icon_stop");
+		g.WaitMenu();
+		g.Do("seconds 1");
+		g.Tap("Achievements");
+		Assert.Contains("achievIcon0", g.Gui().Select(t => t.text));
+		g.Tap("icon_googlePlay");
+		Assert.Contains(g.log, l => l.StartsWith("PlayGameServices stand-in: would show achievements") && l.Contains("ach_4301"));
+		g.Tap("iconStoreExit");
+		g.Tap("LeaderBoard");
+		Assert.Equal(11, g.GameState);
+		var rows = g.Gui();
+		Assert.Contains(rows, t => t.text == "Rank : 1");
+		Assert.Contains(rows, t => Regex.IsMatch(t.text, @"^\d+:\d\d\.\d\d$"));
+		// the player's name in green: needs the host to print the text colour (asked of the lead)
+		string me = g.Do("gui colors").Single(l => l.EndsWith(" Tester"));
+		Assert.Contains(" 0.00,1.00,0.00,", me);
+	}
+
+	[Fact]
+	public void LeaderboardOpensOnlyAfterSignIn() {
+		using (var g = new Game()) {
+			g.WaitMenu();
+			g.Tap("LeaderBoard");
+			Assert.Equal(11, g.GameState);
+		}
+		using (var g = new Game(null, "OFFLINE", "1")) {
+			g.WaitMenu();
+			g.Tap("LeaderBoard");
+			Assert.Equal(0, g.GameState);
+		}
+	}
+
+	[Fact]
+	public void PracticeScoreIsKeptOnlyWhenFaster() {
+		using var g = new Game();
+		g.WaitMenu();
+		Practice3(g);
+		int first = int.Parse(g.Prefs()["prac2"]);
+		Practice3(g, slow: true);
+		Assert.Equal(first, int.Parse(g.Prefs()["prac2"]));
+	}
+
+	[Fact]
+	public void AdsBannerInTheMenuInterstitialOnReturnFromARace() {
+		using var g = new Game();
+		g.WaitMenu();
+		StopARace(g);
+		Assert.Contains("AdMob stand-in: banner removed", g.log);
+		int shown = g.log.IndexOf("AdMob stand-in: interstitial shown");
+		Assert.True(shown >= 0);
+		Assert.Contains(g.log.Skip(shown), l => l.StartsWith("AdMob stand-in: banner SmartBanner"));
+	}
+
+	[Fact]
+	public void UnityAdsBranchShowsNoBannerAndItsOwnInterstitial() {
+		using var g = new Game(null, "INSPECTOR", "PLUGINS.UnityAdsEnabled=true");
+		g.WaitMenu();
+		StopARace(g);
+		Assert.Contains("Unity Ads stand-in: ad shown", g.log);
+		Assert.DoesNotContain(g.log, l => l.StartsWith("AdMob stand-in: banner"));
+	}
+
+	[Fact]
+	public void JoypadConnectedDrivesTheCar() {
+		using var g = new Game();
+		g.WaitMenu();
+		g.Do("joystick on");
+		g.Do("seconds 2");
+		Assert.Equal("1", g.State()["joypad"]);
+		g.Tap("Race");
+		var idle = After(g, "5");
+		g.Do("button Pause down");
+		var gas = After(g, "3");
+		g.Do("button R1 down");
+		var right = After(g, "1");
+		Assert.True(idle.speed < 20 && gas.speed > 50 && right.x > gas.x + 3, idle + " " + gas + " " + right);
+	}
+
+	[Fact]
+	public void ICadeSeenInOptionsTakesOverGasAndSteering() {
+		using var g = new Game();
+		g.WaitMenu();
+		g.Tap("Options");
+		g.Do("key Y down"); g.Do("frames 2"); g.Do("key Y up"); g.Do("frames 2");
+		Assert.True(g.Shows("iCade Joypad"));
+		g.Tap("iconStoreExit");
+		g.Tap("Race");
+		var idle = After(g, "5");
+		g.Do("key Y down");
+		var gas = After(g, "3");
+		g.Do("key K down");
+		var right = After(g, "1");
+		Assert.True(idle.speed < 20 && gas.speed > 50 && right.x > gas.x + 3, idle + " " + gas + " " + right);
+	}
+}
