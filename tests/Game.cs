@@ -73,7 +73,11 @@ public sealed class Game : IDisposable {
 
 	public int GameState => int.Parse(State()["state"]);
 
-	public float Num(string key) => float.Parse(State()[key].Split(',')[0], CultureInfo.InvariantCulture);
+	public static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+	public float Num(string key) => F(State()[key].Split(',')[0]);
+
+	public string[] Texts() => Gui().Select(i => i.text).Distinct().ToArray();
 
 	// runs frames until the game state is the one wanted, at most the given seconds
 	public bool WaitState(int state, float seconds) {
@@ -89,6 +93,54 @@ public sealed class Game : IDisposable {
 		for (int i = 0; i < 20 && !(State().TryGetValue("scene", out string s) && s == "aGenTrack"); i++)
 			Do("seconds 1");
 		Do("frames 5");
+	}
+
+	// from the menu: Race, the countdown, then the race itself
+	public void Race() {
+		WaitMenu();
+		Tap("Race");
+		Assert.Equal(1, GameState);
+		Assert.True(WaitState(2, 5));
+	}
+
+	void Key(string key, bool down) { if (key != null) Do("key " + key + (down ? " down" : " up")); }
+
+	// drives with auto-gas: D or A toward the road two segments on, straight on the last segment; a wedged
+	// car is left to the game's crash-out reset. Crawls (e-brake on and off) from segment 141 until race
+	// time notBefore. Stops when the race state ends, after raceSeconds or when stop says; returns the last state.
+	public Dictionary<string, string> Drive(float raceSeconds, Func<Dictionary<string, string>, bool> stop = null, float notBefore = 0) {
+		string key = null;
+		bool brake = false;
+		for (int n = 0; ; n += 5) {
+			var st = State();
+			if (st["state"] != "2" || n / 30f > raceSeconds || (stop != null && stop(st))) {
+				Key(key, false);
+				Key(brake ? "Space" : null, false);
+				return st;
+			}
+			float turn = F(st["turn"]);
+			int seg = int.Parse(st["seg"]);
+			string want = seg >= 149 ? null : turn > 4 ? "D" : turn < -4 ? "A" : null;
+			if (want != key) { Key(key, false); Key(want, true); key = want; }
+			bool crawl = seg >= 141 && F(st["time"]) < notBefore && F(st["speed"]) > 2;
+			if (crawl != brake) { Do("key Space " + (crawl ? "down" : "up")); brake = crawl; }
+			Do("frames 5");
+		}
+	}
+
+	// the finish or game-over screen, once its stop button shows
+	public string[] EndScreen() {
+		for (int i = 0; i < 8 && !Shows("icon_stop"); i++) Do("seconds 1");
+		return Texts();
+	}
+
+	// stop (on the end screen or the pause menu), back to the main menu
+	public void StopToMenu() {
+		EndScreen();
+		Tap("icon_stop");
+		for (int i = 0; i < 10 && !(GameState == 0 && Shows("Race")); i++) Do("seconds 1");
+		Assert.Equal(0, GameState);
+		Do("frames 15");	// the menu takes taps after a short delay
 	}
 
 	public Dictionary<string, string> Prefs() {

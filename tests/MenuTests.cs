@@ -1,15 +1,11 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Xunit;
+using static Game;
 
 // Jobs 1 (demo checks), 10 (options, help, reset), 11 (More Games), 12 (settings kept), 16 (scene scripts), 17 (viewer).
 public class MenuTests {
 	static readonly string[] expiredScreen = { "menuTitleLogo", "Demo Expired." };
-
-	static string[] Texts(Game g) => g.Gui().Select(i => i.text).Distinct().ToArray();
-
-	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
 	// taps a slider at fraction t of its width
 	static void Slide(Game g, Game.Item s, float t) {
@@ -31,7 +27,7 @@ public class MenuTests {
 			+ ";MainLoop_Script.demoExpireMonth=" + d.Month + ";MainLoop_Script.demoExpireDay=" + d.Day);
 		g.WaitMenu();
 		if (!expired) { Assert.True(g.Shows("Race")); return; }
-		Assert.Equal(expiredScreen, Texts(g));
+		Assert.Equal(expiredScreen, g.Texts());
 		g.Do("tap 60 73");	// where Race would be
 		g.Do("frames 3");
 		Assert.Equal(0, g.GameState);
@@ -54,7 +50,7 @@ public class MenuTests {
 		using (var g = new Game(prefs, "INSPECTOR", inspector)) {
 			g.WaitMenu();
 			Assert.Equal("3", g.Prefs()["demoRuns"]);
-			Assert.Equal(expiredScreen, Texts(g));
+			Assert.Equal(expiredScreen, g.Texts());
 		}
 	}
 
@@ -87,7 +83,7 @@ public class MenuTests {
 		g.Tap("Options");
 		g.Tap("HELP");
 		Assert.Equal(12, g.GameState);
-		var texts = Texts(g);
+		var texts = g.Texts();
 		Assert.Contains("HELP", texts);
 		Assert.Contains(texts, t => t.Contains("TIPS:-") && t.Contains("CREDITS:-"));
 		g.Tap("iconStoreExit");
@@ -156,8 +152,7 @@ public class MenuTests {
 		using var g = new Game();
 		g.WaitMenu();
 		Assert.Contains(g.log, l => l.EndsWith("GenerateTrack() finished OK!"));
-		g.Tap("Race");
-		Assert.True(g.WaitState(2, 8));
+		g.Race();
 		g.Do("seconds 8");
 		Assert.True(int.Parse(g.State()["seg"]) >= 2);	// driven on, with the segments streamed ahead
 		Assert.DoesNotContain(g.log, l => l.StartsWith("ERROR: "));	// no script threw

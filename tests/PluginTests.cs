@@ -1,9 +1,9 @@
 // Jobs 7 (garage purchase path), 8 (achievements), 9 (leaderboard list), 13 (ads), 14 (joypad and iCade), and the purchase, score and ad rules under them.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game;
 
 public class PluginTests {
 	// drags the garage list up until the row with that name is on screen
@@ -22,36 +22,11 @@ public class PluginTests {
 		return items.First(t => t.kind == "Button" && t.y >= label.y && t.y < label.y + label.h);
 	}
 
-	// steers with the arrow keys toward the track ahead until the race ends; reverses out (e-brake when stopped)
-	// of anything it sticks on; holds the speed under 50 when slow
-	static int Drive(Game g, float seconds, bool slow = false) {
-		string held = null;
-		int stuck = 0, tries = 0;
-		for (int f = 0; f < seconds * 30; f += 6) {
-			var s = g.State();
-			if (s["state"] != "1" && s["state"] != "2" && s["state"] != "8") break;
-			float turn = float.Parse(s["turn"], CultureInfo.InvariantCulture), speed = float.Parse(s["speed"], CultureInfo.InvariantCulture);
-			stuck = s["state"] == "2" && Math.Abs(speed) < 3 ? stuck + 1 : 0;
-			if (stuck >= 5) turn = tries++ % 2 == 0 ? -turn : turn;
-			string want = stuck < 5 && int.Parse(s["seg"]) >= 148 ? null : turn < -4 ? "LeftArrow" : turn > 4 ? "RightArrow" : null;
-			if (want != held) {
-				if (held != null) g.Do("key " + held + " up");
-				if (want != null) g.Do("key " + want + " down");
-				held = want;
-			}
-			if (stuck >= 5) { g.Do("key Space down"); g.Do("seconds 3"); stuck = 0; f += 90; }
-			g.Do("key Space " + (slow && speed > 50 ? "down" : "up"));
-			g.Do("frames 6");
-		}
-		if (held != null) g.Do("key " + held + " up");
-		return g.GameState;
-	}
-
 	// speed and sideways position after the given seconds
 	static (float speed, float x) After(Game g, string secs) {
 		g.Do("seconds " + secs);
 		var s = g.State();
-		return (float.Parse(s["speed"], CultureInfo.InvariantCulture), float.Parse(s["pos"].Split(',')[0], CultureInfo.InvariantCulture));
+		return (F(s["speed"]), F(s["pos"].Split(',')[0]));
 	}
 
 	// starts a race, pauses it (O key) and stops it from the pause menu
@@ -59,17 +34,16 @@ public class PluginTests {
 		g.Tap("Race");
 		g.Do("seconds 5");
 		g.Do("key O down"); g.Do("frames 2"); g.Do("key O up");
-		g.Tap("icon_stop");
+		g.StopToMenu();
 	}
 
-	// Practice Stage 3 (from segment 139 to the finish) driven to its finish screen, then back to the menu
-	static void Practice3(Game g, bool slow = false) {
+	// Practice Stage 3 (from segment 139 to the finish) driven to its finish screen, crawling until race time notBefore, then back to the menu
+	static void Practice3(Game g, float notBefore = 0) {
 		while (g.State()["practiceStage"] != "2") g.Tap("icon_up");
 		g.Tap("Practice Stage 3");
-		Assert.True(Drive(g, 150, slow) == 3, g.Do("state")[0]);
-		g.Do("seconds 6");
-		g.Tap("icon_stop");
-		g.WaitMenu();
+		Assert.True(g.WaitState(2, 8));
+		Assert.Equal("3", g.Drive(150, null, notBefore)["state"]);
+		g.StopToMenu();
 	}
 
 	[Fact]
@@ -114,7 +88,7 @@ public class PluginTests {
 		g.WaitMenu();
 		g.Tap("Achievements");
 		Assert.Equal(9, g.GameState);
-		var texts = g.Gui().Select(t => t.text).ToList();
+		var texts = g.Texts();
 		foreach (string name in new[] { "First Finish", "No Brakes", "Ghost Buster", "Big Air" })
 			Assert.Contains(name, texts);
 		Assert.DoesNotContain(texts, t => t.StartsWith("achievIcon"));
@@ -126,15 +100,11 @@ public class PluginTests {
 	[Fact]
 	public void RaceFinishPostsScoreAndAchievement_LeaderboardListsThePlayerInGreen() {
 		using var g = new Game(null, "PLAYER_NAME", "Tester");
-		g.WaitMenu();
-		g.Tap("Race");
-		Assert.True(Drive(g, 600) == 3, g.Do("state")[0]);
-		g.Do("seconds 6");
-		g.Tap("icon_stop");
-		g.WaitMenu();
-		g.Do("seconds 1");
+		g.Race();
+		Assert.Equal("3", g.Drive(1200)["state"]);
+		g.StopToMenu();
 		g.Tap("Achievements");
-		Assert.Contains("achievIcon0", g.Gui().Select(t => t.text));
+		Assert.Contains("achievIcon0", g.Texts());
 		g.Tap("icon_googlePlay");
 		Assert.Contains(g.log, l => l.StartsWith("PlayGameServices stand-in: would show achievements") && l.Contains("ach_4301"));
 		g.Tap("iconStoreExit");
@@ -168,7 +138,7 @@ public class PluginTests {
 		g.WaitMenu();
 		Practice3(g);
 		int first = int.Parse(g.Prefs()["prac2"]);
-		Practice3(g, slow: true);
+		Practice3(g, first / 100f + 5);	// slower
 		Assert.Equal(first, int.Parse(g.Prefs()["prac2"]));
 	}
 

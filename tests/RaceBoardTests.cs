@@ -1,7 +1,6 @@
 // Jobs 15 (SQL test panel), 2 (a new best race is uploaded), 9 (leaderboard ghost download) and their error paths.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -51,10 +50,9 @@ public class RaceBoardTests {
 	}
 
 	[Fact]
-	public void FinishedRaceUploadsBestRace() {
+	public void FinishedRaceUploadsBestRace_LeaderboardGhostIconDownloadsItAndStartsGhostRace() {
 		using var board = RaceBoardServer.Start(0);
 		using var g = new Game(null, "WWW_PROXY", Proxy(board.Port));
-		g.WaitMenu();
 		DriveToFinish(g);
 		Assert.True(Until(g, () => Logged(g, "DB=> www POST RACE TO SQL DB!"), 600));
 		string[] got = Send(board.Port, "displaydroid.php?userid=Player").Split('|');
@@ -62,15 +60,6 @@ public class RaceBoardTests {
 		Assert.Equal(prefs["mod_besttime"], got[1]);
 		Assert.True(prefs["mod_bestrace"].Length > 2048);
 		Assert.Equal(prefs["mod_bestrace"], WWW.UnEscapeURL(got[3]));
-	}
-
-	[Fact]
-	public void LeaderboardGhostIconDownloadsRaceAndStartsGhostRace() {
-		using var board = RaceBoardServer.Start(0);
-		using var g = new Game(null, "WWW_PROXY", Proxy(board.Port));
-		g.WaitMenu();
-		DriveToFinish(g);
-		Assert.True(Until(g, () => Logged(g, "DB=> www POST RACE TO SQL DB!"), 600));
 		OpenLeaderboard(g);
 		g.TapAt(g.Find("achievIcon1"));
 		Assert.True(Until(g, () => g.GameState == 1));
@@ -85,11 +74,10 @@ public class RaceBoardTests {
 		int port = FreePort();
 		// the retry runs when the track scene loads again after sign-in: the NOLOAD branch
 		using var g = new Game(null, "WWW_PROXY", Proxy(port), "INSPECTOR", "MainLoop_Script.NOLOAD=false");
-		g.WaitMenu();
 		DriveToFinish(g);
 		Assert.True(Until(g, () => g.Prefs().GetValueOrDefault("saveGhostRaceAgain") == "1", 600));
 		using var board = RaceBoardServer.Start(port);
-		Stop(g);
+		g.StopToMenu();
 		Assert.True(Until(g, () => Logged(g, "DB=> www POST RACE TO SQL DB!"), 600));
 		Assert.False(g.Prefs().ContainsKey("saveGhostRaceAgain"));
 		Assert.Equal(g.Prefs()["mod_bestrace"], WWW.UnEscapeURL(Send(port, "displaydroid.php?userid=Player").Split('|')[3]));
@@ -99,12 +87,11 @@ public class RaceBoardTests {
 	public void LeaderboardGhostWaitClearsOnMissingRaceAndTimesOut() {
 		int port = FreePort();
 		using var g = new Game(null, "WWW_PROXY", Proxy(port));
-		g.WaitMenu();
 		DriveToFinish(g);
 		OpenLeaderboard(g);
 		using (RaceBoardServer.Start(port)) {
 			g.TapAt(g.Find("achievIcon1"));
-			Assert.True(Until(g, () => Logged(g, "OnDB_GotRace(string == null or fail)")));
+			Assert.True(Until(g, () => Logged(g, "OnDB_GotRace(string == null or fail)"), 600));
 			g.Do("frames 2");
 			Assert.True(g.Shows("Rank : 1"));
 			Assert.Equal(11, g.GameState);
@@ -163,49 +150,14 @@ public class RaceBoardTests {
 		g.Do("frames 2");
 	}
 
-	// the finish screen's stop button, drawn once the finish timer ran out
-	static void Stop(Game g) {
-		for (int i = 0; i < 10 && !g.Shows("icon_stop"); i++) g.Do("seconds 1");
-		g.TapAt(g.Find("icon_stop"));
-	}
-
 	static void OpenLeaderboard(Game g) {
-		Stop(g);
-		Assert.True(Until(g, () => g.GameState == 0 && g.Shows("LeaderBoard")));
-		g.Do("seconds 3");
+		g.StopToMenu();
 		g.Tap("LeaderBoard");
 		Assert.Equal(11, g.GameState);
 	}
 
-	// Race, then steer toward the track ahead (the state line's turn); when stuck, back off with the e-brake
 	static void DriveToFinish(Game g) {
-		g.Tap("Race");
-		string key = null;
-		int stuck = 0;
-		for (int i = 0; i < 20000; i++) {
-			var s = g.State();
-			if (s["state"] != "1" && s["state"] != "2") break;
-			float turn = float.Parse(s["turn"], CultureInfo.InvariantCulture);
-			stuck = s["state"] == "2" && Math.Abs(float.Parse(s["speed"], CultureInfo.InvariantCulture)) < 2 ? stuck + 1 : 0;
-			if (stuck > 10) {
-				if (key != null) g.Do("key " + key + " up");
-				key = null;
-				stuck = 0;
-				g.Do("key Space down");
-				g.Do("key " + (turn > 0 ? "A" : "D") + " down");
-				g.Do("seconds 2");
-				foreach (string k in new[] { "Space", "A", "D" }) g.Do("key " + k + " up");
-				continue;
-			}
-			string want = turn > 6 ? "D" : turn < -6 ? "A" : null;
-			if (want != key) {
-				if (key != null) g.Do("key " + key + " up");
-				if (want != null) g.Do("key " + want + " down");
-				key = want;
-			}
-			g.Do("frames 3");
-		}
-		if (key != null) g.Do("key " + key + " up");
-		Assert.Equal(3, g.GameState);
+		g.Race();
+		Assert.Equal("3", g.Drive(1200)["state"]);
 	}
 }

@@ -1,68 +1,23 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Numerics;
 using Xunit;
+using static Game;
 
 // Jobs 2 (race, finish, best time and race, water, crash-out reset, reverse), 3 (ghost race, splits), 4 (practice, Down-Hill lock), 5 (pause), 6 (camera views).
 public class RaceTests {
-	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
-
 	static float[] V(string s) => s.Split(',').Select(F).ToArray();
 
 	static Vector3 P(string s) { float[] v = V(s); return new Vector3(v[0], v[1], v[2]); }
 
-	static string[] Texts(Game g) => g.Gui().Select(i => i.text).ToArray();
-
 	// the finish screen's time text: mm:ss:cc from hundredths
 	static string TimeText(int centis) => $"{centis / 6000:00}:{centis / 100 % 60:00}:{centis % 100:00}";
 
-	static void Key(Game g, string key, bool down) { if (key != null) g.Do("key " + key + (down ? " down" : " up")); }
-
-	// drives with auto-gas: D or A toward the road two segments on, straight on the last segment; a wedged
-	// car is left to the game's crash-out reset. Crawls (e-brake on and off) from segment 141 until race
-	// time notBefore. Stops when the race state ends, after raceSeconds or when stop says; returns the last state.
-	static Dictionary<string, string> Drive(Game g, float raceSeconds, Func<Dictionary<string, string>, bool> stop = null, float notBefore = 0) {
-		string key = null;
-		bool brake = false;
-		for (int n = 0; ; n += 10) {
-			var st = g.State();
-			if (st["state"] != "2" || n / 30f > raceSeconds || (stop != null && stop(st))) {
-				Key(g, key, false);
-				Key(g, brake ? "Space" : null, false);
-				return st;
-			}
-			float turn = F(st["turn"]);
-			int seg = int.Parse(st["seg"]);
-			string want = seg >= 149 ? null : turn > 4 ? "D" : turn < -4 ? "A" : null;
-			if (want != key) { Key(g, key, false); Key(g, want, true); key = want; }
-			bool crawl = seg >= 141 && F(st["time"]) < notBefore && F(st["speed"]) > 2;
-			if (crawl != brake) { g.Do("key Space " + (crawl ? "down" : "up")); brake = crawl; }
-			g.Do("frames 10");
-		}
-	}
-
-	static Game Race(Game g = null) {
-		g ??= new Game();
-		g.WaitMenu();
-		g.Tap("Race");
-		Assert.Equal(1, g.GameState);	// countdown
-		Assert.True(g.WaitState(2, 5));
+	static Game Race() {
+		var g = new Game();
+		g.Race();
 		return g;
-	}
-
-	// the finish or game-over screen, once its stop button shows
-	static string[] EndScreen(Game g) {
-		for (int i = 0; i < 8 && !g.Shows("icon_stop"); i++) g.Do("seconds 1");
-		return Texts(g);
-	}
-
-	static void StopToMenu(Game g) {
-		g.Tap("icon_stop");
-		for (int i = 0; i < 10 && !(g.GameState == 0 && g.Shows("Race")); i++) g.Do("seconds 1");
-		Assert.Equal(0, g.GameState);
-		g.Do("frames 15");	// the menu takes taps after a short delay
 	}
 
 	static Vector3 Frame(float[] rec, int i) => new Vector3(rec[i * 8], rec[i * 8 + 1], rec[i * 8 + 2]);
@@ -84,15 +39,15 @@ public class RaceTests {
 		g.WaitMenu();
 		g.Tap("icon_ghost");	// no recording yet: the ghost icon starts nothing
 		Assert.Equal(0, g.GameState);
-		Race(g);
-		string[] hud = Texts(g);
+		g.Race();
+		string[] hud = g.Texts();
 		Assert.Contains("icon_pause", hud);
 		Assert.Contains("icon_camera_off", hud);
 		Assert.Contains("00:00", hud);
-		var end = Drive(g, 1200);
+		var end = g.Drive(1200);
 		Assert.Equal("3", end["state"]);
 		for (int i = 0; i < 14; i++) Assert.Contains(g.log, l => l.EndsWith("checkpoint - player " + i));
-		string[] fin = EndScreen(g);
+		string[] fin = g.EndScreen();
 		var p = g.Prefs();
 		int best = int.Parse(p["mod_besttime"]);
 		float t1 = F(end["time"]);
@@ -103,7 +58,7 @@ public class RaceTests {
 		float[] rec = V(race);
 		Assert.Equal(0, rec.Length % 8);
 		Assert.InRange(rec.Length / 8, t1 / 0.2f - 2, t1 / 0.2f + 2);	// a frame every 0.2 s
-		StopToMenu(g);
+		g.StopToMenu();
 
 		// the ghost icon now starts a ghost race; the ghost replays the saved race
 		g.Tap("icon_ghost");
@@ -113,7 +68,7 @@ public class RaceTests {
 		Assert.True(g.WaitState(2, 5));
 		var splits = new List<string>();
 		int checks = 0;
-		end = Drive(g, 1500, st => {
+		end = g.Drive(1500, st => {
 			int f = Math.Min((int)(F(st["time"]) / 0.2f), rec.Length / 8 - 2);	// the ghost stops at the end
 			if (checks++ % 20 == 0) Assert.True(PathDist(rec, P(st["ghostPos"]), f - 3, f + 3) < 0.05f, "ghost off the recorded path at " + st["time"]);
 			if (st.TryGetValue("split", out string s) && !splits.Contains(s)) splits.Add(s);
@@ -126,7 +81,7 @@ public class RaceTests {
 		Assert.Equal(new[] { '+', '-' }, splits.Select(s => s[0]).Distinct().OrderBy(c => c != '+'));	// this drive is behind and ahead
 
 		// a second, slower run keeps the best time and race
-		fin = EndScreen(g);
+		fin = g.EndScreen();
 		Assert.DoesNotContain("New Personal Best !", fin);
 		Assert.Contains(fin, s => s.StartsWith("+"));
 		Assert.Equal(best.ToString(), g.Prefs()["mod_besttime"]);
@@ -145,7 +100,7 @@ public class RaceTests {
 		g.Do("key O down");	// pause, stop: back to the menu at stage 1
 		g.Do("frames 30");
 		g.Do("key O up");
-		StopToMenu(g);
+		g.StopToMenu();
 		for (int i = 0; i < 3; i++) g.Tap("icon_up");
 		Assert.Equal("3", g.State()["practiceStage"]);
 		g.Tap("Down-Hill Mayhem");	// locked: no car bought
@@ -156,15 +111,15 @@ public class RaceTests {
 		Assert.True(g.WaitState(1, 3));
 		Assert.Equal("139", g.State()["seg"]);
 		Assert.True(g.WaitState(2, 5));
-		var end = Drive(g, 120);
+		var end = g.Drive(120);
 		Assert.Equal("3", end["state"]);
-		EndScreen(g);
+		g.EndScreen();
 		var p = g.Prefs();
 		Assert.InRange(int.Parse(p["prac2"]), F(end["time"]) * 100 - 1, F(end["time"]) * 100 + 1);
 		Assert.True(p["mod_bestrace"].Length < 10);	// a practice run is no best race
 
 		// Race with Down-Hill picked starts the full race from the start, not Down-Hill
-		StopToMenu(g);
+		g.StopToMenu();
 		for (int i = 0; i < 3; i++) g.Tap("icon_up");
 		Assert.True(g.Shows("Down-Hill Mayhem"));
 		g.Tap("Race");
@@ -184,7 +139,7 @@ public class RaceTests {
 		Assert.True(g.WaitState(3, 120));	// straight down with auto-gas
 		float t = g.Num("time");
 		Assert.Contains(g.log, l => l.Contains("FINISH (end of down-hill) seg=13"));	// below 139
-		EndScreen(g);
+		g.EndScreen();
 		Assert.InRange(int.Parse(g.Prefs()["downhill"]), t * 100 - 1, t * 100 + 1);
 	}
 
@@ -196,11 +151,11 @@ public class RaceTests {
 		g.Tap("icon_up");
 		g.Tap("Practice Stage 3");
 		Assert.True(g.WaitState(2, 8));
-		Drive(g, 120, st => int.Parse(st["seg"]) >= 145);
+		g.Drive(120, st => int.Parse(st["seg"]) >= 146);
 		g.Do("key D down");	// off the road to the right, down to the water
 		Assert.True(g.WaitState(4, 5));
 		Assert.Contains(g.log, l => l.EndsWith("HIT WATER ! game over"));
-		Assert.Contains("menuGameOver", EndScreen(g));
+		Assert.Contains("menuGameOver", g.EndScreen());
 	}
 
 	[Fact]
@@ -228,7 +183,7 @@ public class RaceTests {
 		g.Do("frames 2");
 		Assert.Equal("True", g.State()["paused"]);
 		g.Do("frames 30");	// the pause menu takes taps again after a short delay
-		StopToMenu(g);
+		g.StopToMenu();
 		Assert.Equal("False", g.State()["paused"]);
 	}
 

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 // Job 1: the start, the main menu and the demo checks.
@@ -7,7 +6,7 @@ public class StartTests {
 	public void StartShowsTheMainMenu() {
 		using var g = new Game();
 		g.WaitMenu();
-		var texts = g.Gui().Select(i => i.text).ToList();
+		var texts = g.Texts();
 		foreach (string row in new[] { "menuTitleLogo", "Race", "icon_ghost", "LeaderBoard", "Practice Stage 1", "icon_up", "icon_dn", "icon_googlePlay", "Garage", "Achievements", "Options", "More Games" })
 			Assert.Contains(row, texts);
 		Assert.Equal(0, g.GameState);

@@ -7,9 +7,7 @@ public sealed class Application {
 	public static NetworkReachability hostReachability =
 		Environment.GetEnvironmentVariable("OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 	public static NetworkReachability internetReachability { get { return hostReachability; } }
-	public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-	public static int loadedLevel { get { return Engine.loadedLevel; } }
 	public static string loadedLevelName { get { return Engine.loadedLevelName; } }
 	public static void LoadLevel(int index) { Engine.RequestLoad(index, null, false); }
 	public static void LoadLevel(string name) { Engine.RequestLoad(Engine.LevelIndex(name), name, false); }

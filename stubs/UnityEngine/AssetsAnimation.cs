@@ -9,7 +9,6 @@ public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 public sealed class AnimationClip : Object {
 	public float length;
-	public float frameRate = 30f;
 	public WrapMode wrapMode;
 	public AnimationClip() { }
 }
@@ -25,14 +24,11 @@ public sealed class AnimationState {
 	public int layer;
 	public WrapMode wrapMode;
 	public float length { get { return clip != null ? clip.length : 0f; } }
-	public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 	internal AnimationState CopyFor(Animation a) { AnimationState s = (AnimationState)MemberwiseClone(); s.owner = a; return s; }
 }
 
 public sealed class Animation : Behaviour, IEnumerable {
 	public AnimationClip clip;
-	public bool playAutomatically = true;
-	public bool animatePhysics;
 	public WrapMode wrapMode;
 	List<AnimationState> states = new List<AnimationState>();
 
@@ -62,12 +58,6 @@ public sealed class Animation : Behaviour, IEnumerable {
 		s.clip = c;
 		s.wrapMode = c != null ? c.wrapMode : WrapMode.Default;
 	}
-	public void RemoveClip(string name) { States(); AnimationState s = Find(name); if (s != null) states.Remove(s); }
-	public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s != null ? s.clip : null; }
-	public int GetClipCount() { return States().Count; }
-
-	public bool isPlaying { get { foreach (AnimationState s in States()) if (s.enabled) return true; return false; } }
-	public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 	public bool Play() { return clip != null && Play(clip.name); }
 	public bool Play(PlayMode mode) { return Play(); }
@@ -79,14 +69,8 @@ public sealed class Animation : Behaviour, IEnumerable {
 		return true;
 	}
 	public bool Play(string name, PlayMode mode) { return Play(name); }
-	public void CrossFade(string name) { Play(name); }
-	public void CrossFade(string name, float fadeLength) { Play(name); }
-	public void Blend(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = true; s.weight = 1f; } }
 	public void Stop() { foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; } }
 	public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-	public void Rewind() { foreach (AnimationState s in States()) s.time = 0f; }
-	public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-	public void Sample() { }
 
 	public IEnumerator GetEnumerator() { return States().ToArray().GetEnumerator(); }
 }

@@ -22,41 +22,16 @@ public sealed class Mesh : Object {
 	public Vector3[] vertices { get { return Copy(m_vertices); } set { m_vertices = Copy(value); Changed(); } }
 	public Vector3[] normals { get { return Copy(m_normals); } set { m_normals = Copy(value); Changed(); } }
 	public Vector2[] uv { get { return Copy(m_uv); } set { m_uv = Copy(value); Changed(); } }
-	public Vector2[] uv2 { get { return Copy(m_uv2); } set { m_uv2 = Copy(value); Changed(); } }
 	public Vector4[] tangents { get { return Copy(m_tangents); } set { m_tangents = Copy(value); Changed(); } }
 	public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); Changed(); } }
-	public Color32[] colors32 {
-		get { Color32[] c = new Color32[m_colors.Length]; for (int i = 0; i < c.Length; i++) c[i] = m_colors[i]; return c; }
-		set { Color[] c = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < c.Length; i++) c[i] = value[i]; m_colors = c; Changed(); }
-	}
 	public int vertexCount { get { return m_vertices.Length; } }
 
 	public int[] triangles {
 		get { List<int> all = new List<int>(); foreach (int[] s in m_subMeshes) all.AddRange(s); return all.ToArray(); }
 		set { m_subMeshes = new List<int[]> { Copy(value) }; RecalculateBounds(); }
 	}
-	public int subMeshCount {
-		get { return m_subMeshes.Count; }
-		set { while (m_subMeshes.Count < value) m_subMeshes.Add(new int[0]); if (value >= 0 && m_subMeshes.Count > value) m_subMeshes.RemoveRange(value, m_subMeshes.Count - value); Changed(); }
-	}
-	public int[] GetTriangles(int submesh) { return Copy(m_subMeshes[submesh]); }
-	public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-	public void SetTriangles(int[] tris, int submesh) {
-		if (submesh >= m_subMeshes.Count) subMeshCount = submesh + 1;
-		m_subMeshes[submesh] = Copy(tris);
-		RecalculateBounds();
-	}
 
 	public Bounds bounds { get { return m_bounds; } set { m_bounds = value; Changed(); } }
-
-	public void Clear() { Clear(true); }
-	public void Clear(bool keepVertexLayout) {
-		m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0];
-		m_colors = new Color[0]; m_tangents = new Vector4[0];
-		m_subMeshes = new List<int[]> { new int[0] };
-		m_bounds = new Bounds();
-		Changed();
-	}
 
 	public void RecalculateBounds() {
 		if (m_vertices.Length == 0) { m_bounds = new Bounds(); Changed(); return; }
@@ -83,9 +58,6 @@ public sealed class Mesh : Object {
 		m_normals = n;
 		Changed();
 	}
-
-	public void Optimize() { }
-	public void MarkDynamic() { }
 
 	internal Mesh Duplicate() {
 		Mesh m = new Mesh();

@@ -6,9 +6,6 @@ namespace UnityEngine {
 [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute {
-	public AddComponentMenu(string menuName) { }
-}
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute {
 	public Type m_Type0, m_Type1, m_Type2;
 	public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }

@@ -4,17 +4,14 @@ namespace UnityEngine {
 public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
 public sealed class AudioClip : Object {
-	int m_samples, m_channels = 1, m_frequency = 44100;
+	int m_samples, m_frequency = 44100;
 	public AudioClip() { }
 	public float length { get { return m_frequency > 0 ? (float)m_samples / m_frequency : 0f; } }
-	public int samples { get { return m_samples; } }
-	public int channels { get { return m_channels; } }
-	public int frequency { get { return m_frequency; } }
 	public bool isReadyToPlay { get { return true; } }
 	// as the engine's: a clip of lengthSamples per channel at frequency (the host makes silent placeholders with it)
 	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
 		AudioClip c = new AudioClip();
-		c.name = name; c.m_samples = lengthSamples; c.m_channels = channels; c.m_frequency = frequency;
+		c.name = name; c.m_samples = lengthSamples; c.m_frequency = frequency;
 		return c;
 	}
 }
@@ -24,27 +21,15 @@ public sealed class AudioSource : Behaviour {
 	public float volume = 1f;
 	public float pitch = 1f;
 	public bool loop;
-	public bool mute;
-	public bool playOnAwake = true;
 	public int priority = 128;
-	public float minDistance = 1f;
 	public float maxDistance = 500f;
 	public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
-	public bool ignoreListenerVolume;
-	public bool ignoreListenerPause;
 	bool playing, paused;
 	float playTime, startTime;	// position in the clip when (re)started, and the game time then
 
 	public AudioSource() { }
 
 	// playing until the clip's end (at this pitch) unless looping
-	public bool isPlaying {
-		get {
-			if (!playing || paused) return false;
-			if (loop || clip == null) return playing;
-			return playTime + (Time.time - startTime) * Mathf.Abs(pitch) < clip.length;
-		}
-	}
 	public float time {
 		get {
 			if (!playing) return 0f;
@@ -62,15 +47,9 @@ public sealed class AudioSource : Behaviour {
 	public void Play(ulong delay) { Play(); }
 	public void Stop() { playing = false; paused = false; playTime = 0f; }
 	public void Pause() { if (playing && !paused) { playTime = time; paused = true; } }
-	public void PlayOneShot(AudioClip c) { }
-	public void PlayOneShot(AudioClip c, float volumeScale) { }
-	public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-	public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
 }
 
 public sealed class AudioListener : Behaviour {
-	public static float volume = 1f;
-	public static bool pause;
 	public AudioListener() { }
 }
 }

@@ -18,12 +18,9 @@ public class Component : Object {
 	public Component GetComponent(Type type) { return go.GetComponent(type); }
 	public T GetComponent<T>() { return go.GetComponent<T>(); }
 	public Component GetComponent(string type) { return go.GetComponent(type); }
-	public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 	public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 	public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 	public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-	public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type, false); }
-	public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return go.GetComponentsInChildren(type, includeInactive); }
 	public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(false); }
 	public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 	public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
@@ -33,9 +30,6 @@ public class Component : Object {
 	public Renderer renderer { get { return go.renderer; } }
 	public Collider collider { get { return go.collider; } }
 	public Camera camera { get { return go.camera; } }
-	public Light light { get { return go.light; } }
-	public AudioSource audio { get { return go.audio; } }
-	public Animation animation { get { return go.animation; } }
 	public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
 
 	public void SendMessage(string methodName) { go.SendMessage(methodName); }

@@ -17,7 +17,6 @@ public static class Engine {
 	static readonly List<string> sceneNames = new List<string>();
 	static readonly List<Action> sceneBuilds = new List<Action>();
 	static bool building, sceneLoaded;
-	internal static int loadedLevel = -1;
 	internal static string loadedLevelName = "";
 	static int pendingLevel = -1;
 	static AsyncOperation pendingOp;
@@ -110,7 +109,6 @@ public static class Engine {
 		foreach (GameObject go in objects.ToArray())
 			if (!go.destroyed && !go.isAsset && go.transform.parent == null && !go.dontDestroy) DestroyGo(go);
 		destroyQueue.RemoveAll(d => !d.obj);
-		loadedLevel = index;
 		loadedLevelName = sceneNames[index];
 		building = true;
 		try { sceneBuilds[index](); }

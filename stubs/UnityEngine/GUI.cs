@@ -21,12 +21,7 @@ public class GUI {
 	public static List<GUIItem> drawn = new List<GUIItem>();
 
 	public static Color color = Color.white;
-	public static Color backgroundColor = Color.white;
-	public static Color contentColor = Color.white;
 	public static Matrix4x4 matrix = Matrix4x4.identity;
-	public static bool enabled = true;
-	public static bool changed;
-	public static int depth;
 
 	static string tip = "";
 	public static string tooltip { get { return tip; } set { tip = value ?? ""; } }
@@ -47,9 +42,8 @@ public class GUI {
 
 	internal static void BeginPass() {
 		building = new List<GUIItem>();
-		color = backgroundColor = contentColor = Color.white;
+		color = Color.white;
 		matrix = Matrix4x4.identity;
-		enabled = true; changed = false; depth = 0;
 		tip = ""; skinSet = null; mouseUsed = false;
 		groups.Clear(); offset = Vector2.zero; clip = noClip;
 	}
@@ -91,7 +85,7 @@ public class GUI {
 
 	// the mouse button was released inside s this frame, and no control took that release yet
 	static bool Released(Rect s) {
-		if (!enabled || mouseUsed || !Input.GetMouseButtonUp(0) || !Hit(s)) return false;
+		if (mouseUsed || !Input.GetMouseButtonUp(0) || !Hit(s)) return false;
 		mouseUsed = true;
 		return true;
 	}
@@ -152,9 +146,7 @@ public class GUI {
 		Rect s = ToScreen(position);
 		Add("Button", s, Text(content), style, false);
 		Tip(content, s);
-		if (!Released(s)) return false;
-		changed = true;
-		return true;
+		return Released(s);
 	}
 
 	// ---- HorizontalSlider: while the mouse is held inside, the value follows its x ----
@@ -163,11 +155,9 @@ public class GUI {
 	}
 	public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) {
 		Rect s = ToScreen(position);
-		if (enabled && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && Hit(s) && s.width > 0) {
+		if ((Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && Hit(s) && s.width > 0) {
 			float t = Mathf.Clamp01((Mouse().x - s.x) / s.width);
-			float v = leftValue + (rightValue - leftValue) * t;
-			if (v != value) changed = true;
-			value = v;
+			value = leftValue + (rightValue - leftValue) * t;
 		}
 		Add("HorizontalSlider", s, value.ToString("0.###", CultureInfo.InvariantCulture), slider, false);
 		return value;
@@ -186,10 +176,7 @@ public class GUI {
 		Rect[] cells = new Rect[n];
 		for (int i = 0; i < n; i++) {
 			cells[i] = ToScreen(new Rect(position.x + (i % xCount) * cw, position.y + (i / xCount) * ch, cw, ch));
-			if (Released(cells[i])) {
-				if (i != selected) changed = true;
-				selected = i;
-			}
+			if (Released(cells[i])) selected = i;
 		}
 		for (int i = 0; i < n; i++) Add("SelectionGrid", cells[i], texts[i], style, i == selected);
 		return selected;
@@ -234,12 +221,6 @@ public class GUIUtility {
 		Vector2 p = GUI.Unclip(pivotPoint);
 		Vector3 v = new Vector3(p.x, p.y, 0);
 		GUI.matrix = Matrix4x4.TRS(v, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-v, Quaternion.identity, Vector3.one) * GUI.matrix;
-	}
-
-	public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) {
-		Vector2 p = GUI.Unclip(pivotPoint);
-		Vector3 v = new Vector3(p.x, p.y, 0);
-		GUI.matrix = Matrix4x4.TRS(v, Quaternion.identity, new Vector3(scale.x, scale.y, 1)) * Matrix4x4.TRS(-v, Quaternion.identity, Vector3.one) * GUI.matrix;
 	}
 }
 

@@ -1,8 +1,7 @@
-// Stand-in for the engine's GUI styling types (GUIStyle, GUIStyleState, GUISkin, GUIContent, Font, TextAnchor, FontStyle, ScaleMode): state only.
+// Stand-in for the engine's GUI styling types (GUIStyle, GUIStyleState, GUISkin, GUIContent, Font, TextAnchor, ScaleMode): state only.
 namespace UnityEngine {
 
 public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 public class Font : Object {
@@ -19,19 +18,14 @@ public class GUIStyle {
 	public string name = "";
 	public GUIStyleState normal = new GUIStyleState();
 	public GUIStyleState active = new GUIStyleState();
-	public GUIStyleState onNormal = new GUIStyleState();
-	public GUIStyleState onActive = new GUIStyleState();
 	public Font font;
-	public int fontSize;
-	public FontStyle fontStyle;
 	public TextAnchor alignment;
-	public bool wordWrap;
 
 	public GUIStyle() { }
 	public GUIStyle(GUIStyle other) {
-		name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle;
-		alignment = other.alignment; wordWrap = other.wordWrap;
-		normal = Copy(other.normal); active = Copy(other.active); onNormal = Copy(other.onNormal); onActive = Copy(other.onActive);
+		name = other.name; font = other.font;
+		alignment = other.alignment;
+		normal = Copy(other.normal); active = Copy(other.active);
 	}
 	static GUIStyleState Copy(GUIStyleState s) {
 		GUIStyleState c = new GUIStyleState(); c.textColor = s.textColor; c.background = s.background; return c;

@@ -13,7 +13,6 @@ public sealed class GameObject : Object {
 	int layerValue;
 
 	public string tag { get; set; } = "Untagged";
-	public bool isStatic { get; set; }
 
 	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) { this.name = name; Init(null); }
@@ -21,7 +20,7 @@ public sealed class GameObject : Object {
 		foreach (Type t in components) AddComponent(t);
 	}
 	internal GameObject(GameObject src, Transform parent) {
-		name = src.name; tag = src.tag; layerValue = src.layerValue; activeFlag = src.activeFlag; isStatic = src.isStatic;
+		name = src.name; tag = src.tag; layerValue = src.layerValue; activeFlag = src.activeFlag;
 		Init(parent);
 	}
 	void Init(Transform parent) {
@@ -65,7 +64,6 @@ public sealed class GameObject : Object {
 		foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
 		return null;
 	}
-	public Component[] GetComponents(Type type) { var l = new List<Component>(); Collect(type, l, false, false); return l.ToArray(); }
 	public T[] GetComponents<T>() { var l = new List<T>(); Collect(typeof(T), l, false, false); return l.ToArray(); }
 
 	public Component GetComponentInChildren(Type type) {
@@ -73,10 +71,6 @@ public sealed class GameObject : Object {
 		return l.Count > 0 ? l[0] : null;
 	}
 	public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-	public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-	public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
-		var l = new List<Component>(); Collect(type, l, true, includeInactive); return l.ToArray();
-	}
 	public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 	public T[] GetComponentsInChildren<T>(bool includeInactive) {
 		var l = new List<T>(); Collect(typeof(T), l, true, includeInactive); return l.ToArray();
@@ -108,9 +102,6 @@ public sealed class GameObject : Object {
 	public Renderer renderer { get { return GetComponent<Renderer>(); } }
 	public Collider collider { get { return GetComponent<Collider>(); } }
 	public Camera camera { get { return GetComponent<Camera>(); } }
-	public Light light { get { return GetComponent<Light>(); } }
-	public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-	public Animation animation { get { return GetComponent<Animation>(); } }
 	public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 	// messages
@@ -148,7 +139,6 @@ public sealed class GameObject : Object {
 		foreach (GameObject g in Engine.LiveObjects()) if (g.name == name && g.activeInHierarchy) return g;
 		return null;
 	}
-	public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 	public static GameObject FindGameObjectWithTag(string tag) {
 		foreach (GameObject g in Engine.LiveObjects()) if (g.tag == tag && g.activeInHierarchy) return g;
 		return null;

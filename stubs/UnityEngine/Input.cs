@@ -43,7 +43,6 @@ public sealed class Input {
 	}
 	public static void HostKey(KeyCode key, bool down) { Get(keys, key).Set(down); }
 	public static void HostButton(string name, bool down) { Get(buttons, name).Set(down); }
-	public static void HostAxis(string name, float value) { axes[name] = value; }
 	static Btn Get<K>(Dictionary<K, Btn> d, K k) {
 		if (!d.TryGetValue(k, out Btn b)) d[k] = b = new Btn();
 		return b;

@@ -41,10 +41,6 @@ public struct Quaternion {
 		if (n < 1e-12f) return identity;
 		return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 	}
-	public static float Angle(Quaternion a, Quaternion b) {
-		float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-		return d > 1f - kEpsilon ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-	}
 	static Quaternion Norm(Quaternion q) {
 		float m = (float)Math.Sqrt(Dot(q, q));
 		return m < 1e-12f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
@@ -59,13 +55,6 @@ public struct Quaternion {
 		double h = angle * Mathf.Deg2Rad * 0.5;
 		float s = (float)Math.Sin(h);
 		return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
-	}
-	public void ToAngleAxis(out float angle, out Vector3 axis) {
-		Quaternion q = Norm(this);
-		if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-		angle = (float)(2.0 * Math.Acos(Math.Min(1f, q.w))) * Mathf.Rad2Deg;
-		float s = (float)Math.Sqrt(Math.Max(0f, 1f - q.w * q.w));
-		axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
 	}
 
 	// rotation about z, then x, then y (world axes)
@@ -119,10 +108,6 @@ public struct Quaternion {
 		}
 		return Norm(q);
 	}
-	internal static Quaternion FromMatrix(Matrix4x4 m) {
-		Vector3 r = new Vector3(m.m00, m.m10, m.m20).normalized, u = new Vector3(m.m01, m.m11, m.m21).normalized, f = new Vector3(m.m02, m.m12, m.m22).normalized;
-		return FromBasis(r, u, f);
-	}
 
 	public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
 		Vector3 f = forward.normalized;
@@ -133,8 +118,6 @@ public struct Quaternion {
 		return FromBasis(r, Vector3.Cross(f, r), f);
 	}
 	public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-	public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-	public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
 	public static Quaternion FromToRotation(Vector3 from, Vector3 to) {
 		Vector3 a = from.normalized, b = to.normalized;
@@ -148,7 +131,6 @@ public struct Quaternion {
 		Vector3 c = Vector3.Cross(a, b);
 		return Norm(new Quaternion(c.x, c.y, c.z, 1f + d));
 	}
-	public void SetFromToRotation(Vector3 from, Vector3 to) { this = FromToRotation(from, to); }
 
 	public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) {
 		float d = Dot(a, b);
@@ -162,12 +144,6 @@ public struct Quaternion {
 	public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t) {
 		if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
 		return Norm(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-	}
-	public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-	public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees) {
-		float ang = Angle(from, to);
-		if (ang == 0f) return to;
-		return SlerpUnclamped(from, to, Math.Min(1f, maxDegrees / ang));
 	}
 
 	public override bool Equals(object o) { return o is Quaternion && ((Quaternion)o).x.Equals(x) && ((Quaternion)o).y.Equals(y) && ((Quaternion)o).z.Equals(z) && ((Quaternion)o).w.Equals(w); }
@@ -203,12 +179,8 @@ public struct Matrix4x4 {
 
 	public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 	public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-	public bool isIdentity { get { return this == identity; } }
 
-	public Vector4 GetColumn(int c) { return new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]); }
-	public Vector4 GetRow(int r) { return new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]); }
 	public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
-	public void SetRow(int r, Vector4 v) { this[r, 0] = v.x; this[r, 1] = v.y; this[r, 2] = v.z; this[r, 3] = v.w; }
 
 	public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
 		Matrix4x4 m = new Matrix4x4();
@@ -227,11 +199,6 @@ public struct Matrix4x4 {
 	public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
 	public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
 
-	public Vector3 MultiplyPoint(Vector3 p) {
-		Vector3 r = MultiplyPoint3x4(p);
-		float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-		return w == 0f ? r : r / w;
-	}
 	public Vector3 MultiplyPoint3x4(Vector3 p) {
 		return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 	}
@@ -239,8 +206,6 @@ public struct Matrix4x4 {
 		return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 	}
 
-	public static Matrix4x4 Scale(Vector3 s) { Matrix4x4 m = new Matrix4x4(); m.m00 = s.x; m.m11 = s.y; m.m22 = s.z; m.m33 = 1f; return m; }
-	public static Matrix4x4 Translate(Vector3 t) { Matrix4x4 m = identity; m.m03 = t.x; m.m13 = t.y; m.m23 = t.z; return m; }
 	public static Matrix4x4 Rotate(Quaternion q) {
 		Matrix4x4 m = identity;
 		Vector3 r = q * Vector3.right, u = q * Vector3.up, f = q * Vector3.forward;
@@ -254,52 +219,6 @@ public struct Matrix4x4 {
 		m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
 		m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 		return m;
-	}
-	public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-	// OpenGL-style projection, as the engine's
-	public static Matrix4x4 Perspective(float fov, float aspect, float near, float far) {
-		Matrix4x4 m = new Matrix4x4();
-		float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-		m.m00 = f / aspect; m.m11 = f;
-		m.m22 = -(far + near) / (far - near); m.m23 = -2f * far * near / (far - near);
-		m.m32 = -1f;
-		return m;
-	}
-	public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float near, float far) {
-		Matrix4x4 m = identity;
-		m.m00 = 2f / (right - left); m.m11 = 2f / (top - bottom); m.m22 = -2f / (far - near);
-		m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(far + near) / (far - near);
-		return m;
-	}
-
-	public Matrix4x4 transpose {
-		get { Matrix4x4 m = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = this[c, r]; return m; }
-	}
-	public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
-	public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-	public Matrix4x4 inverse {
-		get {
-			// Gauss-Jordan with partial pivoting; a singular matrix gives zero, as the engine
-			double[,] a = new double[4, 8];
-			for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1; }
-			for (int c = 0; c < 4; c++) {
-				int p = c;
-				for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-				if (Math.Abs(a[p, c]) < 1e-12) return zero;
-				if (p != c) for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
-				double d = a[c, c];
-				for (int k = 0; k < 8; k++) a[c, k] /= d;
-				for (int r = 0; r < 4; r++) {
-					if (r == c || a[r, c] == 0) continue;
-					double f = a[r, c];
-					for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
-				}
-			}
-			Matrix4x4 m = new Matrix4x4();
-			for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
-			return m;
-		}
 	}
 
 	public override bool Equals(object o) { return o is Matrix4x4 && this == (Matrix4x4)o; }

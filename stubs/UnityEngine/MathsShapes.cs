@@ -18,16 +18,12 @@ public struct Color {
 	public static Color magenta { get { return new Color(1, 0, 1, 1); } }
 	public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
 	public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-	public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 	public float this[int i] {
 		get { switch (i) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color index!"); } }
 		set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color index!"); } }
 	}
-	public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-	public float maxColorComponent { get { return Math.Max(r, Math.Max(g, b)); } }
 
-	public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
 	public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 	public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 	public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
@@ -38,34 +34,6 @@ public struct Color {
 	public static bool operator !=(Color x, Color y) { return !(x == y); }
 	public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
 	public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-	public static void RGBToHSV(Color c, out float H, out float S, out float V) {
-		float max = c.maxColorComponent, min = Math.Min(c.r, Math.Min(c.g, c.b)), d = max - min;
-		V = max;
-		S = max > 0f ? d / max : 0f;
-		if (d <= 0f) { H = 0f; return; }
-		float h;
-		if (max == c.r) h = (c.g - c.b) / d;
-		else if (max == c.g) h = 2f + (c.b - c.r) / d;
-		else h = 4f + (c.r - c.g) / d;
-		h /= 6f;
-		if (h < 0f) h += 1f;
-		H = h;
-	}
-	public static Color HSVToRGB(float H, float S, float V) {
-		if (S <= 0f) return new Color(V, V, V, 1f);
-		float h = (H - (float)Math.Floor(H)) * 6f;
-		int i = (int)Math.Floor(h);
-		float f = h - i, p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
-		switch (i % 6) {
-			case 0: return new Color(V, t, p);
-			case 1: return new Color(q, V, p);
-			case 2: return new Color(p, V, t);
-			case 3: return new Color(p, q, V);
-			case 4: return new Color(t, p, V);
-			default: return new Color(V, p, q);
-		}
-	}
 
 	public override bool Equals(object o) { return o is Color && ((Color)o).r.Equals(r) && ((Color)o).g.Equals(g) && ((Color)o).b.Equals(b) && ((Color)o).a.Equals(a); }
 	public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
@@ -78,10 +46,6 @@ public struct Color32 {
 	static byte B(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
 	public static implicit operator Color32(Color c) { return new Color32(B(c.r), B(c.g), B(c.b), B(c.a)); }
 	public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-	public static Color32 Lerp(Color32 x, Color32 y, float t) {
-		t = Mathf.Clamp01(t);
-		return new Color32((byte)(x.r + (y.r - x.r) * t), (byte)(x.g + (y.g - x.g) * t), (byte)(x.b + (y.b - x.b) * t), (byte)(x.a + (y.a - x.a) * t));
-	}
 	public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
 }
 
@@ -89,7 +53,6 @@ public struct Rect {
 	float m_x, m_y, m_w, m_h;
 	public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
 	public Rect(Rect src) { m_x = src.m_x; m_y = src.m_y; m_w = src.m_w; m_h = src.m_h; }
-	public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 	public void Set(float x, float y, float w, float h) { m_x = x; m_y = y; m_w = w; m_h = h; }
 
 	public float x { get { return m_x; } set { m_x = value; } }
@@ -108,7 +71,6 @@ public struct Rect {
 
 	public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 	public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
-	public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 
 	public static bool operator ==(Rect a, Rect b) { return a.m_x == b.m_x && a.m_y == b.m_y && a.m_w == b.m_w && a.m_h == b.m_h; }
 	public static bool operator !=(Rect a, Rect b) { return !(a == b); }
@@ -140,27 +102,6 @@ public struct Bounds {
 		Vector3 mn = min, mx = max, bn = b.min, bx = b.max;
 		return mn.x <= bx.x && mx.x >= bn.x && mn.y <= bx.y && mx.y >= bn.y && mn.z <= bx.z && mx.z >= bn.z;
 	}
-	public float SqrDistance(Vector3 p) { Vector3 c = ClosestPoint(p); return (c - p).sqrMagnitude; }
-	public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
-	public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-	public bool IntersectRay(Ray ray, out float distance) {
-		// slab test
-		float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-		Vector3 mn = min, mx = max, o = ray.origin, d = ray.direction;
-		for (int i = 0; i < 3; i++) {
-			if (Math.Abs(d[i]) < 1e-12f) {
-				if (o[i] < mn[i] || o[i] > mx[i]) { distance = 0f; return false; }
-			} else {
-				float t1 = (mn[i] - o[i]) / d[i], t2 = (mx[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
-				if (tmin > tmax) { distance = 0f; return false; }
-			}
-		}
-		if (tmax < 0f) { distance = 0f; return false; }
-		distance = Math.Max(tmin, 0f);
-		return true;
-	}
 
 	public static bool operator ==(Bounds a, Bounds b) { return a.m_center == b.m_center && a.m_extents == b.m_extents; }
 	public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
@@ -174,7 +115,6 @@ public struct Ray {
 	public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
 	public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
 	public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-	public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
 	public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
 }
 
@@ -185,11 +125,6 @@ public struct Plane {
 	public Plane(Vector3 a, Vector3 b, Vector3 c) { m_normal = Vector3.Cross(b - a, c - a).normalized; m_distance = -Vector3.Dot(m_normal, a); }
 	public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
 	public float distance { get { return m_distance; } set { m_distance = value; } }
-	public void SetNormalAndPosition(Vector3 n, Vector3 p) { m_normal = n.normalized; m_distance = -Vector3.Dot(m_normal, p); }
-	public void Set3Points(Vector3 a, Vector3 b, Vector3 c) { this = new Plane(a, b, c); }
-	public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_normal, p) + m_distance; }
-	public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
-	public bool SameSide(Vector3 a, Vector3 b) { return GetSide(a) == GetSide(b); }
 	public bool Raycast(Ray ray, out float enter) {
 		float vdot = Vector3.Dot(ray.direction, m_normal), ndot = -Vector3.Dot(ray.origin, m_normal) - m_distance;
 		if (Math.Abs(vdot) < 1e-6f) { enter = 0f; return false; }

@@ -15,31 +15,14 @@ public struct Vector2 {
 	public void Set(float nx, float ny) { x = nx; y = ny; }
 
 	public static Vector2 zero { get { return new Vector2(0, 0); } }
-	public static Vector2 one { get { return new Vector2(1, 1); } }
-	public static Vector2 up { get { return new Vector2(0, 1); } }
-	public static Vector2 down { get { return new Vector2(0, -1); } }
-	public static Vector2 right { get { return new Vector2(1, 0); } }
-	public static Vector2 left { get { return new Vector2(-1, 0); } }
 
 	public float sqrMagnitude { get { return x * x + y * y; } }
 	public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 	public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
 	public void Normalize() { float m = magnitude; if (m > kEpsilon) this = this / m; else this = zero; }
 
-	public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-	public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 	public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 	public void Scale(Vector2 s) { x *= s.x; y *= s.y; }
-	public static float Angle(Vector2 a, Vector2 b) { return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1f, 1f)) * Mathf.Rad2Deg; }
-	public static Vector2 MoveTowards(Vector2 cur, Vector2 target, float maxDelta) {
-		Vector2 d = target - cur; float m = d.magnitude;
-		if (m <= maxDelta || m == 0f) return target;
-		return cur + d / m * maxDelta;
-	}
-	public static Vector2 ClampMagnitude(Vector2 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
-	public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
-	public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)); }
 
 	public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 	public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -55,7 +38,6 @@ public struct Vector2 {
 	public override bool Equals(object o) { return o is Vector2 && ((Vector2)o).x.Equals(x) && ((Vector2)o).y.Equals(y); }
 	public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 	public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
-	public string ToString(string format) { return "(" + x.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + ", " + y.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + ")"; }
 }
 
 public struct Vector3 {
@@ -75,64 +57,20 @@ public struct Vector3 {
 	public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 	public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 	public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-	public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 	public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-	public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 
 	public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 	public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 	public Vector3 normalized { get { return Normalize(this); } }
 	public void Normalize() { this = Normalize(this); }
 	public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > kEpsilon ? v / m : zero; }
-	public static float Magnitude(Vector3 v) { return v.magnitude; }
-	public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 
 	public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 	public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 	public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
-	public static Vector3 Slerp(Vector3 a, Vector3 b, float t) {
-		t = Mathf.Clamp01(t);
-		float ma = a.magnitude, mb = b.magnitude;
-		if (ma < kEpsilon || mb < kEpsilon) return Lerp(a, b, t);
-		Vector3 na = a / ma, nb = b / mb;
-		float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-		float ang = (float)Math.Acos(dot);
-		float len = ma + (mb - ma) * t;
-		if (ang < 1e-4f) return Lerp(a, b, t);
-		Vector3 axis = Cross(na, nb);
-		if (axis.sqrMagnitude < 1e-12f) { axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up); }
-		return Quaternion.AngleAxis(ang * t * Mathf.Rad2Deg, axis.normalized) * na * len;
-	}
 	public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 	public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
-	public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-15f ? zero : n * (Dot(v, n) / d); }
-	public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) { return v - Project(v, n); }
-	public static Vector3 Reflect(Vector3 dir, Vector3 n) { return -2f * Dot(n, dir) * n + dir; }
-	public static float Angle(Vector3 a, Vector3 b) { return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1f, 1f)) * Mathf.Rad2Deg; }
-	public static Vector3 MoveTowards(Vector3 cur, Vector3 target, float maxDelta) {
-		Vector3 d = target - cur; float m = d.magnitude;
-		if (m <= maxDelta || m == 0f) return target;
-		return cur + d / m * maxDelta;
-	}
-	public static Vector3 RotateTowards(Vector3 cur, Vector3 target, float maxRadians, float maxMag) {
-		float ang = Angle(cur, target) * Mathf.Deg2Rad;
-		float mc = cur.magnitude, mt = target.magnitude;
-		float mag = Mathf.MoveTowards(mc, mt, maxMag);
-		if (ang < 1e-6f) return target.normalized * mag;
-		return Slerp(cur.normalized, target.normalized, Math.Min(1f, maxRadians / ang)).normalized * mag;
-	}
-	public static Vector3 SmoothDamp(Vector3 cur, Vector3 target, ref Vector3 vel, float smoothTime, float maxSpeed, float deltaTime) {
-		float vx = vel.x, vy = vel.y, vz = vel.z;
-		Vector3 r = new Vector3(Mathf.SmoothDamp(cur.x, target.x, ref vx, smoothTime, maxSpeed, deltaTime),
-			Mathf.SmoothDamp(cur.y, target.y, ref vy, smoothTime, maxSpeed, deltaTime),
-			Mathf.SmoothDamp(cur.z, target.z, ref vz, smoothTime, maxSpeed, deltaTime));
-		vel = new Vector3(vx, vy, vz);
-		return r;
-	}
-	public static Vector3 SmoothDamp(Vector3 cur, Vector3 target, ref Vector3 vel, float smoothTime) { return SmoothDamp(cur, target, ref vel, smoothTime, Mathf.Infinity, Time.deltaTime); }
-	public static Vector3 SmoothDamp(Vector3 cur, Vector3 target, ref Vector3 vel, float smoothTime, float maxSpeed) { return SmoothDamp(cur, target, ref vel, smoothTime, maxSpeed, Time.deltaTime); }
-	public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 	public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 	public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -148,7 +86,6 @@ public struct Vector3 {
 	public override bool Equals(object o) { return o is Vector3 && ((Vector3)o).x.Equals(x) && ((Vector3)o).y.Equals(y) && ((Vector3)o).z.Equals(z); }
 	public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 	public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
-	public string ToString(string format) { var c = System.Globalization.CultureInfo.InvariantCulture; return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ")"; }
 }
 
 public struct Vector4 {
@@ -161,12 +98,9 @@ public struct Vector4 {
 		set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
 	}
 	public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
-	public static Vector4 one { get { return new Vector4(1, 1, 1, 1); } }
 	public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
 	public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 	public Vector4 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-	public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-	public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
 	public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
 	public static Vector4 operator -(Vector4 a) { return new Vector4(-a.x, -a.y, -a.z, -a.w); }

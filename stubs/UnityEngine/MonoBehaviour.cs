@@ -28,8 +28,6 @@ public class MonoBehaviour : Behaviour {
 		object[] args = m.GetParameters().Length == 1 ? new object[] { value } : null;
 		return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
 	}
-	public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-	public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 	public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 	public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
@@ -59,9 +57,7 @@ public sealed class WaitForEndOfFrame : YieldInstruction { }
 public class AsyncOperation : YieldInstruction {
 	internal bool done;
 	public bool isDone { get { return done; } }
-	public float progress { get { return done ? 1f : 0f; } }
 	public int priority { get; set; }
-	public bool allowSceneActivation { get; set; } = true;
 }
 
 }

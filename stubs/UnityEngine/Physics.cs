@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 public static class Physics {
-	public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = -1;
+	public const int DefaultRaycastLayers = ~4;
 	public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 	public static float bounceThreshold = 2f;
 

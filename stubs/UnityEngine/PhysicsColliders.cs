@@ -1,4 +1,4 @@
-// Stand-in for the engine's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider): world shapes, bounds, raycasts.
+// Stand-in for the engine's colliders (Collider, BoxCollider, SphereCollider, MeshCollider): world shapes, bounds, raycasts.
 namespace UnityEngine {
 
 // A world-space oriented box (centre, unit axes, half extents).
@@ -72,11 +72,6 @@ public class Collider : Component {
 	}
 
 	public Bounds bounds { get { Refresh(true); return wBounds; } }
-
-	public Vector3 ClosestPointOnBounds(Vector3 position) {
-		Bounds b = bounds;
-		return Vector3.Max(b.min, Vector3.Min(b.max, position));
-	}
 
 	public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
 		hitInfo = new RaycastHit();
@@ -163,36 +158,11 @@ public class SphereCollider : Collider {
 	}
 }
 
-// Capsules are treated as their bounding box.
-public class CapsuleCollider : Collider {
-	Vector3 m_Center = Vector3.zero; float m_Radius = 0.5f, m_Height = 2f; int m_Dir = 1;
-	public Vector3 center { get { return m_Center; } set { m_Center = value; Physics.epoch++; } }
-	public float radius { get { return m_Radius; } set { m_Radius = value; Physics.epoch++; } }
-	public float height { get { return m_Height; } set { m_Height = value; Physics.epoch++; } }
-	public int direction { get { return m_Dir; } set { m_Dir = value; Physics.epoch++; } }
-	internal Obb wBox;
-	internal Vector3 cCenter;
-	internal float cRadius, cHeight; internal int cDir;
-	internal override bool ShapeDirty() { return center != cCenter || radius != cRadius || height != cHeight || direction != cDir; }
-	internal override void Rebuild() {
-		cCenter = center; cRadius = radius; cHeight = height; cDir = direction;
-		Vector3 s = Vector3.one * (2f * radius);
-		s[direction] = Mathf.Max(height, 2f * radius);
-		wBox = LocalBox(center, s); wBounds = wBox.Aabb();
-	}
-	internal override Obb Box() { return wBox; }
-	internal override bool RayHit(Vector3 o, Vector3 d, float max, ref RaycastHit hit) {
-		float t; Vector3 n;
-		return wBox.Ray(o, d, max, out t, out n) && HitFill(t, o, d, n, ref hit);
-	}
-}
-
 public class MeshCollider : Collider {
 	Mesh m_Mesh;
 	public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; Physics.epoch++; } }
 	public Mesh mesh { get { return m_Mesh; } set { sharedMesh = value; } }
 	public bool convex;
-	public bool smoothSphereCollisions;
 	// world triangles: 3 corners each, with unit front-face normals (Cross(b - a, c - a));
 	// held in a plain object so a copy made by Instantiate shares it until it rebuilds its own
 	internal sealed class Tris { public Vector3[] tri = new Vector3[0], nor = new Vector3[0]; }

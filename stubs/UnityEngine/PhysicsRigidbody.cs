@@ -9,31 +9,19 @@ public class Rigidbody : Component {
 	public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; sleeping = false; } }
 	public RigidbodyConstraints constraints;
 	public float maxAngularVelocity = 7f, sleepVelocity = 0.14f, sleepAngularVelocity = 0.14f;
-	public RigidbodyInterpolation interpolation;
-	public CollisionDetectionMode collisionDetectionMode;
-	public int solverIterationCount = 6;
 
-	internal bool sleeping, comSet, inertiaSet;
-	internal Vector3 com, inertia, inertiaUnit = Vector3.one;
+	internal bool sleeping, comSet;
+	internal Vector3 com, inertiaUnit = Vector3.one;
 	internal int massVersion = -1, massId;
 	// accumulated this step: accelerations and velocity changes
 	internal Vector3 accLin, accAng, dLin, dAng;
 
-	public bool freezeRotation {
-		get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-		set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-	}
 	public Vector3 centerOfMass { get { UpdateMass(); return com; } set { com = value; comSet = true; } }
 	public Vector3 worldCenterOfMass { get { UpdateMass(); return transform.position + transform.rotation * com; } }
-	public Vector3 inertiaTensor { get { UpdateMass(); return Inertia(); } set { inertia = value; inertiaSet = true; } }
 	public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 	public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-	public void MovePosition(Vector3 position) { transform.position = position; }
-	public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-	public void Sleep() { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; sleeping = true; }
 	public void WakeUp() { sleeping = false; }
-	public bool IsSleeping() { return sleeping; }
 
 	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
 		sleeping = false;
@@ -45,8 +33,6 @@ public class Rigidbody : Component {
 		}
 	}
 	public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-	public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
-	public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeForce(new Vector3(x, y, z), mode); }
 
 	public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) {
 		sleeping = false;
@@ -73,7 +59,6 @@ public class Rigidbody : Component {
 	public Vector3 GetPointVelocity(Vector3 worldPoint) {
 		return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
 	}
-	public Vector3 GetRelativePointVelocity(Vector3 relativePoint) { return GetPointVelocity(transform.TransformPoint(relativePoint)); }
 
 	// world-space inverse inertia times a vector
 	internal Vector3 InvInertia(Vector3 v) {
@@ -106,7 +91,7 @@ public class Rigidbody : Component {
 		inertiaUnit = new Vector3(s.y * s.y + s.z * s.z, s.x * s.x + s.z * s.z, s.x * s.x + s.y * s.y) / 12f;
 		inertiaUnit = Vector3.Max(inertiaUnit, Vector3.one * 0.01f);
 	}
-	internal Vector3 Inertia() { return inertiaSet ? inertia : inertiaUnit * mass; }
+	internal Vector3 Inertia() { return inertiaUnit * mass; }
 }
 
 }

@@ -9,10 +9,6 @@ public enum RigidbodyConstraints {
 	FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
 }
 
-public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
-public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-public enum PhysicMaterialCombine { Average = 0, Multiply = 1, Minimum = 2, Maximum = 3 }
-
 public struct RaycastHit {
 	public Vector3 point;
 	public Vector3 normal;
@@ -57,8 +53,6 @@ public struct ContactPoint {
 	internal Collider m_This, m_Other;
 	public Vector3 point { get { return m_Point; } }
 	public Vector3 normal { get { return m_Normal; } }
-	public Collider thisCollider { get { return m_This; } }
-	public Collider otherCollider { get { return m_Other; } }
 }
 
 public class Collision {
@@ -75,7 +69,6 @@ public class Collision {
 
 public class PhysicMaterial : Object {
 	public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness = 0f;
-	public PhysicMaterialCombine frictionCombine, bounceCombine;
 	public PhysicMaterial() { }
 	public PhysicMaterial(string name) { this.name = name; }
 }
@@ -95,9 +88,6 @@ public struct LayerMask {
 		if (string.IsNullOrEmpty(name)) return -1;
 		for (int i = 0; i < layerNames.Length; i++) if (layerNames[i] == name) return i;
 		return -1;
-	}
-	public static string LayerToName(int layer) {
-		return layer >= 0 && layer < layerNames.Length ? (layerNames[layer] ?? "") : "";
 	}
 }
 

@@ -17,7 +17,6 @@ public class WheelCollider : Collider {
 		return new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 	}
 
-	public bool isGrounded { get { return grounded; } }
 	public float rpm { get { return wheelSpeed / (2f * Mathf.PI * Mathf.Max(radius, 0.01f)) * 60f; } }
 	public bool GetGroundHit(out WheelHit hit) {
 		hit = grounded ? this.hit : new WheelHit();

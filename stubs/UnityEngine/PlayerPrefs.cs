@@ -57,7 +57,6 @@ public sealed class PlayerPrefs {
 	public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
 	public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 	public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-	public static void DeleteAll() { Prefs.Clear(); Save(); }
 	public static void Save() {
 		var sb = new StringBuilder();
 		foreach (var kv in Prefs) sb.Append(kv.Value.Key).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(kv.Value.Value)).Append('\n');

@@ -25,19 +25,10 @@ public class Transform : Component, IEnumerable {
 	}
 	public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
 	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-	public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
 	public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 	public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 	public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-
-	public Matrix4x4 localToWorldMatrix {
-		get {
-			Matrix4x4 m = Matrix4x4.TRS(lp, lr, ls);
-			return par == null ? m : par.localToWorldMatrix * m;
-		}
-	}
-	public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 	// points go through scale, rotation and position of every level; directions through rotation only
 	public Vector3 TransformPoint(Vector3 p) {
@@ -84,11 +75,6 @@ public class Transform : Component, IEnumerable {
 		if (relativeTo == Space.Self) lr = lr * q;
 		else rotation = q * rotation;
 	}
-	public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-		Quaternion q = Quaternion.AngleAxis(angle, axis);
-		position = point + q * (position - point);
-		rotation = q * rotation;
-	}
 	// old form: axis in the parent's space, angle in radians
 	public void RotateAroundLocal(Vector3 axis, float angle) { lr = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * lr; }
 
@@ -123,9 +109,6 @@ public class Transform : Component, IEnumerable {
 	internal void Link(Transform p) { par = p; p.children.Add(this); }
 	internal void Unlink() { if (par != null) par.children.Remove(this); par = null; }
 
-	public Transform root { get { Transform t = this; while (t.par != null) t = t.par; return t; } }
-	public int childCount { get { return children.Count; } }
-	public Transform GetChild(int index) { return children[index]; }
 	public Transform Find(string name) {
 		Transform t = this;
 		foreach (string part in name.Split('/')) {
@@ -137,7 +120,6 @@ public class Transform : Component, IEnumerable {
 		}
 		return t;
 	}
-	public Transform FindChild(string name) { return Find(name); }
 	public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 }
 
