@@ -113,7 +113,7 @@ public class PluginTests {
 		var rows = g.Gui();
 		Assert.Contains(rows, t => t.text == "Rank : 1");
 		Assert.Contains(rows, t => Regex.IsMatch(t.text, @"^\d+:\d\d\.\d\d$"));
-		// the player's name in green: needs the host to print the text colour (asked of the lead)
+		// the player's name in green
 		string me = g.Do("gui colors").Single(l => l.EndsWith(" Tester"));
 		Assert.Contains(" 0.00,1.00,0.00,", me);
 	}
