@@ -83,6 +83,11 @@ static class Program {
 			// the ghost car's place, and the split time (text, colour r,g,b) while it shows in a race
 			Vector3 gp = GameObject.Find("GhostCar").transform.position;
 			s += " ghostPos=" + gp.x.ToString("0.00") + "," + gp.y.ToString("0.00") + "," + gp.z.ToString("0.00");
+			// the segments whose trees, rocks and rails are streamed in, and the helicopter's distance to the car
+			int first = -1, last = -1;
+			foreach (trackSegment ts in UnityEngine.Object.FindObjectsOfType<trackSegment>())
+				if (ts.gotObjects) { first = first < 0 ? ts.segId : Math.Min(first, ts.segId); last = Math.Max(last, ts.segId); }
+			s += " streamed=" + first + "-" + last + " chopper=" + (GameObject.Find("chopper").transform.position - p).magnitude.ToString("0");
 			foreach (GUIItem g in GUI.drawn)
 				if (MainLoop_Script.gameState == 2 && g.kind == "Label" && (g.text ?? "").Length > 1 && "+-".Contains(g.text[0]) && g.color != Color.black)
 					s += " split=" + g.text + "," + g.color.r.ToString("0") + "," + g.color.g.ToString("0") + "," + g.color.b.ToString("0");

@@ -152,9 +152,14 @@ public class MenuTests {
 		using var g = new Game();
 		g.WaitMenu();
 		Assert.Contains(g.log, l => l.EndsWith("GenerateTrack() finished OK!"));
+		Assert.Equal("0-5", g.State()["streamed"]);
 		g.Race();
-		g.Do("seconds 8");
-		Assert.True(int.Parse(g.State()["seg"]) >= 2);	// driven on, with the segments streamed ahead
+		g.Drive(120, s => int.Parse(s["seg"]) >= 12);
+		g.Do("seconds 1");
+		var st = g.State();
+		string[] streamed = st["streamed"].Split('-');
+		Assert.True(int.Parse(streamed[0]) > 0 && int.Parse(streamed[1]) > int.Parse(st["seg"]));	// trees and rocks follow the car
+		Assert.True(float.Parse(st["chopper"]) < 500);	// the helicopter follows the car, a kilometre on from the start
 		Assert.DoesNotContain(g.log, l => l.StartsWith("ERROR: "));	// no script threw
 	}
 
