@@ -89,7 +89,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job4_ArrowsPickStage_StagesStartAtTheirSection_Stage3FinishStoresLocalBest_DownHillLockedWithoutCar() {
+	public void Job4_ArrowsPickStage_StagesRunTheirSection_FinishStoresLocalBest_DownHillLockedWithoutCar() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("icon_up");
@@ -97,9 +97,11 @@ public class RaceTests {
 		Assert.True(g.WaitState(1, 3));
 		Assert.Equal("69", g.State()["seg"]);
 		Assert.True(g.WaitState(2, 5));
-		g.Do("key O down");	// pause, stop: back to the menu at stage 1
-		g.Do("frames 30");
-		g.Do("key O up");
+		var end = g.Drive(600);
+		Assert.Equal("3", end["state"]);	// stage 2 ends on reaching segment 139
+		Assert.InRange(int.Parse(end["seg"]), 138, 140);
+		g.EndScreen();
+		Assert.InRange(int.Parse(g.Prefs()["prac1"]), F(end["time"]) * 100 - 1, F(end["time"]) * 100 + 1);
 		g.StopToMenu();
 		for (int i = 0; i < 3; i++) g.Tap("icon_up");
 		Assert.Equal("3", g.State()["practiceStage"]);
@@ -111,7 +113,7 @@ public class RaceTests {
 		Assert.True(g.WaitState(1, 3));
 		Assert.Equal("139", g.State()["seg"]);
 		Assert.True(g.WaitState(2, 5));
-		var end = g.Drive(120);
+		end = g.Drive(120);
 		Assert.Equal("3", end["state"]);
 		g.EndScreen();
 		var p = g.Prefs();
