@@ -39,7 +39,7 @@ public class PluginTests {
 
 	// Practice Stage 3 (from segment 139 to the finish) driven to its finish screen, crawling until race time notBefore, then back to the menu
 	static void Practice3(Game g, float notBefore = 0) {
-		while (g.State()["practiceStage"] != "2") g.Tap("icon_up");
+		for (int i = 0; i < 4 && g.State()["practiceStage"] != "2"; i++) g.Tap("icon_up");
 		g.Tap("Practice Stage 3");
 		Assert.True(g.WaitState(2, 8));
 		Assert.Equal("3", g.Drive(150, null, notBefore)["state"]);
