@@ -13,9 +13,15 @@ static class Inspector {
 			foreach (string set in s.Split(';', StringSplitOptions.RemoveEmptyEntries)) {
 				string[] kv = set.Split('=', 2);
 				int dot = kv[0].LastIndexOf('.');
+				string field = kv[0].Substring(dot + 1);
+				// the store's flags are set by a purchase only
+				if (kv[0].Substring(0, dot) == "MainLoop_Script" && (field == "debug_shop" || field == "unlockDownHill" || field.StartsWith("bought_"))) {
+					Console.WriteLine("error: INSPECTOR " + kv[0] + " is the store's, refused");
+					continue;
+				}
 				foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>())
 					if (c.GetType().Name == kv[0].Substring(0, dot)) {
-						FieldInfo f = c.GetType().GetField(kv[0].Substring(dot + 1));
+						FieldInfo f = c.GetType().GetField(field);
 						f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType, CultureInfo.InvariantCulture));
 					}
 			}

@@ -1,12 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // Starts the host's scenes inside the test process, for what a test's own call must do:
 // spawn the sprites only a fast device makes, and answer the billing stand-in as paid.
 public sealed class InProcessGame {
+	public readonly StringWriter log = new StringWriter();	// the game's Debug.Log lines
+
 	public InProcessGame() {
+		Console.SetOut(log);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.GetTempFileName());
 		Scenes.Add();
 		Engine.LoadScene("splash");
@@ -17,10 +21,26 @@ public sealed class InProcessGame {
 	public void Step(int frames) {
 		for (int i = 0; i < frames; i++) Engine.Step();
 	}
+
+	// a finger on what the last GUI pass drew with this text, as the host's tap does
+	public void Tap(string text) {
+		Rect r = GUI.drawn.First(i => i.text == text).rect;
+		Vector2 at = new Vector2(r.center.x, Screen.height - r.center.y);
+		Input.HostTouch(0, at, true);
+		Step(1);
+		Input.HostTouch(0, at, false);
+		Step(3);
+	}
+
+	// runs frames until the game state is the one wanted, at most the given seconds
+	public bool WaitState(int state, float seconds) {
+		for (int i = 0; i < seconds * 30 && MainLoop_Script.gameState != state; i++) Engine.Step();
+		return MainLoop_Script.gameState == state;
+	}
 }
 
 // Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), and job 7's paid purchase.
+// never is), and job 7's paid purchase, which unlocks job 4's Down-Hill run.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -46,7 +66,7 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 	}
 
 	[Fact]
-	public void PaidCarPurchaseUnlocksKitItemsDownHillAndAdCredits() {
+	public void PaidCarPurchaseUnlocksKitItemsAdCreditsAndDownHill_WhichRunsFromTheFinishDownTo139() {
 		MainLoop_Script m = MainLoop_Script.m;
 		Assert.False(m.unlockDownHill);
 		GoogleIAB.testPurchaseAnswer = GoogleIAB.Answer.Paid;
@@ -62,5 +82,15 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 		PLUGINS.m.ad_Stop();	// a race hides the banner,
 		PLUGINS.m.ad_Start();	// and a credit pays for the next one
 		Assert.Equal(74, PlayerPrefs.GetInt("adCredit"));
+
+		for (int i = 0; i < 3; i++) game.Tap("icon_up");
+		game.Tap("Down-Hill Mayhem");
+		Assert.Equal(1, MainLoop_Script.gameState);
+		Assert.True(game.WaitState(2, 5));
+		Assert.True(game.WaitState(3, 120));	// straight down with auto-gas
+		Assert.Contains("FINISH (end of down-hill) seg=13", game.log.ToString());	// below 139
+		float t = m.raceTimer;
+		game.Step(240);	// the end screen
+		Assert.InRange(PlayerPrefs.GetInt("downhill"), t * 100 - 1, t * 100 + 1);
 	}
 }

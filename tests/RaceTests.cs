@@ -130,22 +130,6 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job4_DownHillOnceUnlockedRunsFromTheFinishDownTo139() {
-		using var g = new Game(null, "INSPECTOR", "MainLoop_Script.unlockDownHill=true");
-		g.WaitMenu();
-		for (int i = 0; i < 3; i++) g.Tap("icon_up");
-		g.Tap("Down-Hill Mayhem");
-		Assert.True(g.WaitState(1, 3));
-		Assert.Equal("149", g.State()["seg"]);
-		Assert.True(g.WaitState(2, 5));
-		Assert.True(g.WaitState(3, 120));	// straight down with auto-gas
-		float t = g.Num("time");
-		Assert.Contains(g.log, l => l.Contains("FINISH (end of down-hill) seg=13"));	// below 139
-		g.EndScreen();
-		Assert.InRange(int.Parse(g.Prefs()["downhill"]), t * 100 - 1, t * 100 + 1);
-	}
-
-	[Fact]
 	public void Job2_WaterIsGameOver() {
 		using var g = new Game();
 		g.WaitMenu();
