@@ -88,10 +88,12 @@ public class RaceBoardTests {
 		int port = FreePort();
 		using var g = new Game(null, "WWW_PROXY", Proxy(port));
 		DriveToFinish(g);
+		// the finish posts the race; it must have failed before the board starts, or the board gets it
+		Assert.True(Until(g, () => g.Prefs().GetValueOrDefault("saveGhostRaceAgain") == "1", 600), Last(g));
 		OpenLeaderboard(g);
 		using (RaceBoardServer.Start(port)) {
 			g.TapAt(g.Find("achievIcon1"));
-			Assert.True(Until(g, () => Logged(g, "OnDB_GotRace(string == null or fail)"), 600));
+			Assert.True(Until(g, () => Logged(g, "OnDB_GotRace(string == null or fail)"), 600), Last(g));
 			g.Do("frames 2");
 			Assert.True(g.Shows("Rank : 1"));
 			Assert.Equal(11, g.GameState);
@@ -111,6 +113,9 @@ public class RaceBoardTests {
 	}
 
 	static bool Logged(Game g, string text) => g.log.Any(l => l.Contains(text));
+
+	// the host's last log lines, for a failure's message
+	static string Last(Game g) => "host log:\n" + string.Join("\n", g.log.TakeLast(40));
 
 	static string Proxy(int port) => "http://127.0.0.1:" + port;
 
