@@ -123,7 +123,7 @@ public class BirdGenerator : MonoBehaviour
 
 				// setup bird's animation
 				Animation anim = bird.GetComponentInChildren<Animation>();
-				if(anim != null)
+				if(anim != null && animClip != null)
 				{
 					var animSpeed = animRate * Random.Range(0.8f, 1.2f);
 					string aName = animClip.name;
@@ -160,6 +160,8 @@ public class BirdGenerator : MonoBehaviour
 	
 	void OnDrawGizmos()
 	{
+		if(SpawnPos == null || TargetPos == null)
+			return;
 		if(birdPrefab == null)
 			Gizmos.color = Color.red;
 		else

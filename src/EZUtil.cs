@@ -197,7 +197,7 @@ public class EZUtil
 
 	/// <summary>
 	/// Useful for quickly getting a singleton. If the singleton is not found it returns null and logs the qurstion and stack trace
-	/// of the question to c:\fatal_error_debug.txt
+	/// of the question to fatal_error_debug.txt in the temp folder
 	/// </summary>
 	/// <returns>The single instance of class.</returns>
 	/// <param name="pointer">Pointer.</param>
@@ -224,13 +224,13 @@ public class EZUtil
 
 
 	/// <summary>
-	/// Callback to write text to the c:\fatal_error_debug.txt
+	/// Callback to write text to the fatal_error_debug.txt in the temp folder
 	/// </summary>
 	/// <param name="text">Text.</param>
 	public static void WriteFile(string text)
 	{
 		// create a writer and open the file
-		TextWriter tw = new StreamWriter("c:\\fatal_error_debug.txt", true);
+		TextWriter tw = new StreamWriter(Path.Combine(Path.GetTempPath(), "fatal_error_debug.txt"), true);
 
 		// write a line of text to the file
 		tw.WriteLine(System.DateTime.Now.ToShortTimeString() + ": " + text);

@@ -94,7 +94,7 @@ public class FadeAlphaWithDistance : MonoBehaviour
 			r = 1.0f;
 		
 		// apply modifier
-		currFloat = Mathf.Lerp(currFloat, 0f, r);	
+		currFloat = Mathf.Lerp(0f, currFloat, r);	
 		
 		// apply new trans
 		if(shaderParam)	// using shader, get shader fields

@@ -25,6 +25,7 @@ public class FollowFloor : MonoBehaviour {
         }
 
 		transform.position = parentTran.position + offset;
+		oldPos = parentTran.position;
 	}
 
 	void Update () {

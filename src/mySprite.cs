@@ -415,17 +415,17 @@ public class mySprite : MonoBehaviour
         {
             Vector3 scrXY = Camera.mainCamera.WorldToScreenPoint(transform.position);
             float fovy = Camera.mainCamera.fieldOfView;
-            float halfScreenWidth = Screen.width * 0.5f;
+            float halfScreenHeight = Screen.height * 0.5f;
             float halfSize = width * 0.5f;
-            float dist = transform.position.z - Camera.mainCamera.transform.position.z;
+            float dist = scrXY.z;
             if (dist <= 0)  return false; // object behind cam, scale is -ve, so reject
 
-            scrXY.z = halfScreenWidth * halfSize * Mathf.Abs(Mathf.Tan(fovy * 0.5f)) / dist;
+            scrXY.z = 2.0f * halfScreenHeight * halfSize / (Mathf.Tan(fovy * 0.5f * Mathf.Deg2Rad) * dist); // size on screen, in pixels
 
             float size = scrXY.z;
 
             float ht = size * 0.5f;
-            int cols = tch.checkTouch(scrXY.x - ht, scrXY.y - ht, size, size, 0.0f);
+            int cols = tch.checkTouch(scrXY.x - ht, Screen.height - scrXY.y - ht, size, size, 0.0f);
             Debug.Log("chk touch spr " + scrXY + " =" + cols);
             if (cols > 0)
             {

@@ -189,7 +189,7 @@ public class myTouch : MonoBehaviour
                             wid += extra * 2;
                             hi += extra * 2;
                             drg.x = (touch.position.x - (x - extra)) / wid;
-                            drg.y = (touch.position.y - (y - extra)) / hi;
+                            drg.y = (touch.position.y - (yy - extra)) / hi;
                             return drg;
                         }
                     }

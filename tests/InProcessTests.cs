@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // Starts the host's scenes inside the test process, for what a test's own call must do:
-// spawn the sprites only a fast device makes, and answer the billing stand-in as paid.
+// spawn the sprites only a fast device makes, move a far object up close, and answer the billing
+// stand-in as paid.
 public sealed class InProcessGame {
 	public readonly StringWriter log = new StringWriter();	// the game's Debug.Log lines
 
@@ -25,7 +26,11 @@ public sealed class InProcessGame {
 	// a finger on what the last GUI pass drew with this text, as the host's tap does
 	public void Tap(string text) {
 		Rect r = GUI.drawn.First(i => i.text == text).rect;
-		Vector2 at = new Vector2(r.center.x, Screen.height - r.center.y);
+		Tap(new Vector2(r.center.x, Screen.height - r.center.y));
+	}
+
+	// a finger down for one frame at a screen point (bottom-left origin, as the engine's touches)
+	public void Tap(Vector2 at) {
 		Input.HostTouch(0, at, true);
 		Step(1);
 		Input.HostTouch(0, at, false);
@@ -40,7 +45,7 @@ public sealed class InProcessGame {
 }
 
 // Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), and job 7's paid purchase, which unlocks job 4's Down-Hill run.
+// never is) and the distance fade, and job 7's paid purchase, which unlocks job 4's Down-Hill run.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -63,6 +68,31 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 		game.Step(300);
 		Assert.Equal(0, mesh.vertexCount);
 		Assert.False(dirt);
+	}
+
+	[Fact]
+	public void AStuckBubbleBurstsOnATapOnItButNotOnOneBesideIt() {
+		Transform cam = Camera.main.transform;
+		Vector3 at = cam.position + cam.forward * 5 + cam.right * 2 - cam.up;	// right of and below the screen's centre
+		mySprite bubble = MainLoop_Script.m.spawnSprite(mySprite.spriteType.sprite_bubble_stuck, 0, at, 0, false);
+		Vector2 scr = Camera.main.WorldToScreenPoint(at);
+		game.Tap(scr + new Vector2(100, 0));	// past its edge: 1 m wide at 5 m is 133 pixels of 768 at 60 degrees
+		Assert.True(bubble);
+		game.Tap(scr);
+		Assert.False(bubble);
+	}
+
+	[Fact]
+	public void TheFarMountainIsOpaqueUpCloseAndFadesOutFromItsFadeStart() {
+		GameObject mount = GameObject.Find("mountain_far");
+		Vector3 cam = Camera.main.transform.position;
+		mount.transform.position = cam + Vector3.forward * 900;	// closer than its fade start, 1000
+		game.Step(1);
+		Assert.True(mount.renderer.enabled);
+		Assert.Equal(1f, mount.renderer.sharedMaterial.color.a);
+		mount.transform.position = cam + Vector3.forward * 1400;	// four fifths of the way to its end, 1500
+		game.Step(1);
+		Assert.Equal(0.2f, mount.renderer.sharedMaterial.color.a, 3);
 	}
 
 	[Fact]
