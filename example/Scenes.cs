@@ -216,8 +216,8 @@ public static class Scenes {
 		tg.numRandLeft = new int[N];
 		tg.numRandRight = new int[N];
 		tg.rails = new trackGenerator.enumRails[N];
-		tg.guardRailOffset = new int[N + 2];
-		for (int i = 0; i < N + 2; i++) tg.guardRailOffset[i] = 3;
+		tg.guardRailOffset = new int[N];
+		for (int i = 0; i < N; i++) tg.guardRailOffset[i] = 3;
 		for (int i = 0; i < N; i++) {
 			tg.crossSect[i] = i >= N - 6 ? trackGenerator.sections.dropRight : cycle[i % cycle.Length];
 			tg.segmentMaterial[i] = i >= 120 ? ice : i >= 40 && i < 56 ? tarmac : i % 10 < 3 ? gravel : tg.materialDefault;

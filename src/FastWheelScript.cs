@@ -141,9 +141,9 @@ public class FastWheelScript : MonoBehaviour
 			// text out the slipage of the  wheel
 			var currVelocity = transform.position-lastPos;
 			var validity = Vector3.Dot(currVelocity.normalized, transform.forward);	// how aligned are we to the direction of the wheel's fwd?
-			// The result is 0 when moving along the wheel's forward, 1 when moving sideways and 2
-			// when moving backwards.
-			validity = 1.0f - validity;
+			// The result is 0 when moving along the wheel's forward or straight backwards and 1 when
+			// moving sideways.
+			validity = 1.0f - Mathf.Abs(validity);
 			
 			// now detect the direction
 			var cross = Vector3.Cross(currVelocity.normalized, transform.forward);

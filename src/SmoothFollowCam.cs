@@ -152,7 +152,7 @@ public class SmoothFollowCam : MonoBehaviour
 		if( cameraSel > 2 )
 			cameraSel = 0;
 		if (PlayerCar_Script.m != null) {
-						if (cameraSel == 0)
+						if (cameraSel == 0 && !spinCam && !fellCam)
 								PlayerCar_Script.m.SetInCarView (true);
 						else
 								PlayerCar_Script.m.SetInCarView (false);
@@ -263,9 +263,10 @@ public class SmoothFollowCam : MonoBehaviour
 			// Only the chase views stop at terrain; the ray starts from the camera position before
 			// the move.
 			if (cameraSel > 0 && Physics.Raycast(camToTarget, amt, out wallHit, amt.magnitude + 0.3f, 1<<LayerMask.NameToLayer ("Terrain"))) {
-				camMove = Vector3.zero;
 				transform.position = wallHit.point - camMove.normalized*0.3f;
+				camMove = Vector3.zero;
 			} 
+			deltaTime = 0;
 			return;
 		}
 

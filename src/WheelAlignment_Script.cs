@@ -205,8 +205,8 @@ public class WheelAlignment_Script : MonoBehaviour
             {
                 hitObj = hit.transform.gameObject;
 
-                //default dirt
-                hitObjSurf = 3;
+                //from the name, default dirt
+                hitObjSurf = newWheelSurface;
                 //renderer
                 MeshRenderer rend = hitObj.GetComponent(typeof(MeshRenderer)) as MeshRenderer;
 
@@ -292,9 +292,7 @@ public class WheelAlignment_Script : MonoBehaviour
                         slipSnow.particleEmitter.emit = true;
                         slipTarmac.particleEmitter.emit = false;
                         slipDirt.particleEmitter.emit = false;
-                        // The emitting snow effect gets no velocity; this sets the dirt emitter,
-                        // which is not emitting here.
-                        slipDirt.particleEmitter.worldVelocity = throwVel + carVel * 0.5f;
+                        slipSnow.particleEmitter.worldVelocity = throwVel + carVel * 0.5f;
                     }
                 }
                 else if (gameManager.device_slow == false)
@@ -369,7 +367,7 @@ public class WheelAlignment_Script : MonoBehaviour
                             throwSpeed -= gameManager.playerCar.carSpeed * 0.37f;
                             // Throw speed drops as car speed rises: at speed 50, 35 - 18.5 = 16.5,
                             // clamped to 2..35.
-                            throwSpeed = Mathf.Clamp(Mathf.Abs(throwSpeed), 2.0f, 35.0f);
+                            throwSpeed = Mathf.Clamp(throwSpeed, 2.0f, 35.0f);
                             // Sin of throttle makes the throw zero at no gas and about 0.84 of
                             // full at gas 1; reverse throws the other way.
                             throwSpeed *= Mathf.Sin(gameManager.input_gas);

@@ -166,7 +166,7 @@ public class trackGenerator : MonoBehaviour {
 	}
 	void Update() {
 		if (delayAhead) {
-			if (aheadSeg>=0)
+			if (aheadSeg>=0 && aheadSeg<segments.Length)
 				generateRandomObjects (segments[aheadSeg], aheadSeg, true);
 			delayAhead = false;
 		} else if (delayDel) {
@@ -184,13 +184,13 @@ public class trackGenerator : MonoBehaviour {
 		int numSegRand = 5;
 		if (setup) {
 			destroyRandomGenObjects ();
-			for (int i = currSeg; i < currSeg + 1 + numSegRand; i++) {
+			for (int i = currSeg; i < currSeg + 1 + numSegRand && i < segments.Length; i++) {
 				StartCoroutine (generateRandomObjectsI (segments [i], i, false));
 			}
 		} else {
 			int i;
 			i = currSeg+numSegRand+1;
-			if(i>=0)
+			if(i>=0 && i<segments.Length)
 				deleteRandomSegObjects (segments [i]);
 			i--;
 			aheadSeg = i;
@@ -205,6 +205,7 @@ public class trackGenerator : MonoBehaviour {
 		Debug.Log( "DeleteTrack()" );
 		container = GameObject.Find( trackName );
 		if( container != null ) {
+			container.SetActive( false );	// Find skips it until Destroy removes it at the frame's end
 			Object.Destroy( container );
 		}
 		destroyRandomGenObjects ();
@@ -344,7 +345,7 @@ public class trackGenerator : MonoBehaviour {
 		int groNextSeg = 2;
 		if (guardRailOffset.Length > 0) {
 			 gro = guardRailOffset [seg];
-			 groNextSeg = guardRailOffset [seg+1];
+			 groNextSeg = guardRailOffset [Mathf.Min(seg+1, guardRailOffset.Length-1)];
 		}
 
 		trackSegment segScr = (trackSegment)trackObj.GetComponent(typeof(trackSegment));
@@ -997,7 +998,7 @@ public class trackGenerator : MonoBehaviour {
 					sectionHeight[segID] = xPos.y;
 				}
 				vertices[ i ] = xPos;
-				float rad = (xPos - transform.position).sqrMagnitude;
+				float rad = xPos.sqrMagnitude;	// from the segment's own origin
 				if (rad > maxRadSqr)
 					maxRadSqr = rad;
 				Vector2 uvScale = Vector2.Scale(new Vector2(x, z), uvDelta);

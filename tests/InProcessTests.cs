@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // Starts the host's scenes inside the test process, for what a test's own call must do:
-// spawn the sprites only a fast device makes, and answer the billing stand-in as paid.
+// spawn the sprites only a fast device makes, answer the billing stand-in as paid, stream the
+// track's last segments, drop the car under the road and press the cheap car rig's pedal.
 public sealed class InProcessGame {
 	public readonly StringWriter log = new StringWriter();	// the game's Debug.Log lines
 
@@ -32,6 +33,12 @@ public sealed class InProcessGame {
 		Step(3);
 	}
 
+	// the track scene's main menu, loaded afresh whatever an earlier test left
+	public void Menu() {
+		Engine.LoadScene("aGenTrack");
+		Step(10);
+	}
+
 	// runs frames until the game state is the one wanted, at most the given seconds
 	public bool WaitState(int state, float seconds) {
 		for (int i = 0; i < seconds * 30 && MainLoop_Script.gameState != state; i++) Engine.Step();
@@ -40,7 +47,8 @@ public sealed class InProcessGame {
 }
 
 // Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), and job 7's paid purchase, which unlocks job 4's Down-Hill run.
+// never is) and the track's last segments, job 7's paid purchase, which unlocks job 4's Down-Hill run,
+// job 6's view of a falling car and job 17's cheap car rig driven by its pedal.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -92,5 +100,49 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 		float t = m.raceTimer;
 		game.Step(240);	// the end screen
 		Assert.InRange(PlayerPrefs.GetInt("downhill"), t * 100 - 1, t * 100 + 1);
+	}
+
+	[Fact]
+	public void Job16_TrackStreamsObjectsUpToTheLastSegment() {
+		trackGenerator tg = GameObject.Find("a-TrackGenerator").GetComponent<trackGenerator>();
+		tg.updateTrackSegments(145, true);	// a section set up near the finish
+		tg.updateTrackSegments(149, false);	// the car on the last segment
+		game.Step(4);
+		int[] streamed = UnityEngine.Object.FindObjectsOfType<trackSegment>().Where(s => s.gotObjects).Select(s => s.segId).OrderBy(s => s).ToArray();
+		tg.updateTrackSegments(0, true);	// the menu's again
+		Assert.Equal(Enumerable.Range(144, 6), streamed);
+	}
+
+	[Fact]
+	public void Job6_FellViewLevelsOutGraduallyWhileTheCarFalls() {
+		game.Menu();
+		game.Tap("Race");
+		Assert.True(game.WaitState(2, 5));
+		PlayerCar_Script car = MainLoop_Script.m.playerCar;
+		car.transform.position += Vector3.down * 20;	// under the road: it falls
+		game.Step(2);
+		Assert.True(car.crashedOut);
+		Transform cam = Camera.main.transform;
+		float down = cam.forward.y;
+		game.Step(30);
+		Assert.InRange(cam.forward.y, down * 0.6f, down * 0.2f);	// a second on it still looks down, less steeply
+		game.Menu();
+	}
+
+	[Fact]
+	public void Job17_CheapCarReversesStraight() {
+		Engine.LoadScene("viewer");
+		game.Step(5);
+		Rigidbody car = GameObject.Find("ViewerCar").rigidbody;
+		Camera.main.GetComponent<DummyScript>().input_gas = -1;	// full reverse on the rig's pedal (its touch buttons are off)
+		float side = 0;
+		for (int i = 0; i < 60; i++) {
+			game.Step(1);
+			side = Mathf.Max(side, Mathf.Abs(car.velocity.x));
+		}
+		float back = car.velocity.z;
+		game.Menu();
+		Assert.True(back < -20, "reversing at " + back);
+		Assert.True(side < 0.3f, "sideways at " + side);
 	}
 }

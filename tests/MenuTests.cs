@@ -164,6 +164,16 @@ public class MenuTests {
 	}
 
 	[Fact]
+	public void Job16_TrackGeneratedAtRunTimeReplacesTheScenesTrack() {
+		using var g = new Game(null, "INSPECTOR", "trackGenerator.genAtRunTime=true");
+		g.WaitMenu();
+		Assert.Equal("0-5", g.State()["streamed"]);	// the menu's trees stand on the new track
+		g.Race();
+		g.Do("seconds 3");
+		Assert.Equal("False", g.State()["crashed"]);	// the car drives on it
+	}
+
+	[Fact]
 	public void Job17_ViewerOrbitsWithAFingerAndTogglesTheCockpit() {
 		using var g = new Game();
 		g.WaitMenu();
