@@ -39,7 +39,7 @@ public class GhostCar : MonoBehaviour
 		loadedGhost = false;
 		
 		if(currModel != null)
-			Destroy(currModel);		
+			destroyGhostCar();		
 	
 		if(carID < 0) {
 			Debug.LogError("ERROR !!! invalid car ID = " + carID + "   using default 0");		
@@ -166,6 +166,10 @@ public class GhostCar : MonoBehaviour
 	
 	public void destroyGhostCar() {
 		if(currModel != null) {
+			// the ghost materials built by SetGhostVehicleColor go with the model
+			foreach(Renderer r in currModel.GetComponentsInChildren<Renderer>())
+				foreach(Material mat in r.sharedMaterials)
+					Destroy(mat);
 			Destroy(currModel);
 			currModel = null;
 		}
@@ -248,6 +252,7 @@ public class GhostCar : MonoBehaviour
             	// properties under the ghost shader.
             	Material newMat = new Material(gameManager.ghostMaterial.shader);
 				newMat.CopyPropertiesFromMaterial(curMat);
+				Destroy(curMat);
 				newMat.shader = gameManager.ghostMaterial.shader;
 				newMat.color = color;
 				mats[j] = newMat;

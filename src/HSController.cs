@@ -65,7 +65,7 @@ public class HSController : MonoBehaviour
 				Debug.Log("DB=> DB There was an error posting the high score. error="+hs_post.error);
 				
 				// tell game stats info was not saved
-				gameManager.SQLscorePosted(false,"hs_post.error");
+				gameManager.SQLscorePosted(false,hs_post.error);
 				
 				// flag player pref 'race still to save it'
 				PlayerPrefs.SetInt("saveGhostRaceAgain",1);
@@ -96,7 +96,7 @@ public class HSController : MonoBehaviour
 				Debug.Log("DB=> DB There was an error posting the high score:"+hs_post.error);
 				
 				// tell game stats info was not saved
-				gameManager.SQLscorePosted(false,"hs_post.error");
+				gameManager.SQLscorePosted(false,hs_post.error);
 				 
 				PlayerPrefs.SetInt("saveGhostRaceAgain",1);
 				yield return true;

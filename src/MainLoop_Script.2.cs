@@ -987,7 +987,7 @@ public partial class MainLoop_Script : MonoBehaviour
 
 
             // if moving to paused game state, stop racing !
-            if (newState == 1)
+            if (newState == 1 || newState == 8)
             {
                 StopSpinCam();
                 waitPostRace = newBestRace = false;
@@ -1007,7 +1007,7 @@ public partial class MainLoop_Script : MonoBehaviour
 
             }
 
-            if (newState == 1 || newState == 2)
+            if (newState == 1 || newState == 2 || newState == 8)
             {
                 useGUILayout = false;
                 raceTimerNoStop = 0;
@@ -1093,7 +1093,7 @@ public partial class MainLoop_Script : MonoBehaviour
             if (newState == 8)
             {
                 // State 8 is never stored: it is rewritten to state 1 with free drive and practice
-                // mode set, so all state-1 setup above has already run with the original 8.
+                // mode set, after the state-1 setup above has run for it.
                 newState = 1;
                 freeDrive = true;
                 practiceMode = true;

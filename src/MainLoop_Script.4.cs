@@ -333,7 +333,7 @@ public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 		float yTop = yStart;
 		yTop = yStart+yOff/2.0f;
 		GUI.color = new Color(0.5f,0.5f,0.5f,0.5f);
-		if(canUsePlayServices) {
+		if(canUseGameCenter || canUsePlayServices) {
 			GUI.color = new Color(1,1,1,1);
 		}
 		if(androidPhone) {

@@ -191,10 +191,10 @@ public partial class MainLoop_Script : MonoBehaviour
 			if (!replay)
 			{
 				// The best time is kept only when the race actually finished (state 3) and is not
-				// a replay, so abandoning mid-race never records a best.
+				// a replay or a practice or down-hill run, so abandoning mid-race never records a best.
 				if (raceTimer < bestRaceTime)
 				{
-					if (gameState == 3)
+					if (gameState == 3 && !practiceMode)
 						bestRaceTime = raceTimer;
 				}
 			}
@@ -752,6 +752,8 @@ public partial class MainLoop_Script : MonoBehaviour
 	
 	}
 	
+	ArrayList pausedSounds = new ArrayList();	// the sources the pause held, for the resume
+	
 	public IEnumerator PauseGame(bool pause)
 	{
 		Debug.Log("Pause State = " + pause);
@@ -780,9 +782,10 @@ public partial class MainLoop_Script : MonoBehaviour
 			Object[] sounds = FindObjectsOfType(typeof(AudioSource));
 			foreach (AudioSource snd in sounds)
 			{
-				if (snd.enabled)
+				if (snd.enabled && snd.isPlaying)
 				{
 					snd.Pause();
+					pausedSounds.Add(snd);
 				}
 			}
 		}
@@ -802,14 +805,14 @@ public partial class MainLoop_Script : MonoBehaviour
 			Object[] sounds = FindObjectsOfType(typeof(AudioSource));
 			foreach (AudioSource snd in sounds)
 			{
-				if (snd.enabled)
+				if (snd.enabled && pausedSounds.Contains(snd))
 				{
-					// Play() restarts every enabled source, including ones that were not playing
-					// before the pause, and clips resume from where Pause() left them only when
-					// they were paused.
+					// Play() resumes a paused clip from where Pause() left it; only the sources
+					// the pause held are played again.
 					snd.Play();
 				}
 			}
+			pausedSounds.Clear();
 		}
 	}
 	

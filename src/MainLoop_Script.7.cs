@@ -265,9 +265,7 @@ public partial class MainLoop_Script : MonoBehaviour {
                 Rect rimg = new Rect(rectLabel.x+10, rectLabel.y+80, imx, imy);
                 GUI.DrawTexture(rimg, imageOut);
                 rectLabel.y += imy+10;
-                // The height shrinks by the unscaled image height while y moved by the scaled
-                // height, so the two only match when the image scale factor is 1.
-                rectLabel.height -= imageOut.height + 10;
+                rectLabel.height -= imy + 10;
             }
             rectLabel = new Rect(rectLabel.x+5, rectLabel.y+80, rectLabel.width-10, rectLabel.height-10);
             Color txtClr = style.normal.textColor;

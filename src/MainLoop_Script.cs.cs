@@ -661,7 +661,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 		if (playerInfo!=null){
 
 			GCplayerAlias =  playerInfo.name;
-			playerIDstring = playerInfo.name;
+			playerIDstring = playerInfo.playerId;
 
 			
 			Debug.Log("--------- google play playerInfo.name: "+playerInfo.name);
@@ -995,9 +995,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 		
 		float worstTime=0;
 		foreach (GPGScore sc in scores){
-			// Each score is turned into seconds by 0.01 × value, and the largest is kept as the
-			// worst time.
-			float t = 0.01f*sc.value;
+			// Each score is in the service's ×10 units, so 0.001 × value gives seconds, and the
+			// largest is kept as the worst time.
+			float t = 0.001f*sc.value;
 			if (t > worstTime) worstTime = t;
 		}
 

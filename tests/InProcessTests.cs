@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Starts the host's scenes inside the test process, for what a test's own call must do:
-// spawn the sprites only a fast device makes, and answer the billing stand-in as paid.
+// spawn the sprites only a fast device makes, answer the billing stand-in as paid, read the sounds.
 public sealed class InProcessGame {
 	public readonly StringWriter log = new StringWriter();	// the game's Debug.Log lines
 
@@ -40,7 +40,7 @@ public sealed class InProcessGame {
 }
 
 // Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), and job 7's paid purchase, which unlocks job 4's Down-Hill run.
+// never is), job 5's sounds held by a pause, and job 7's paid purchase, which unlocks job 4's Down-Hill run.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -63,6 +63,24 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 		game.Step(300);
 		Assert.Equal(0, mesh.vertexCount);
 		Assert.False(dirt);
+	}
+
+	// play goes on with the sounds the pause held, and starts no other sound over
+	[Fact]
+	public void ResumeGoesOnWithThePausedSoundsOnly() {
+		Engine.LoadScene("aGenTrack");	// the menu, whichever test ran before
+		game.Step(10);
+		game.Tap("Race");
+		Assert.True(game.WaitState(2, 5));
+		game.Step(60);
+		game.Tap("icon_pause");	// its click is held by the pause
+		game.Step(60);
+		game.Tap("icon_play");	// its click starts a frame before play goes on
+		float[] clicks = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.enabled && a.name.EndsWith("(MenuSound)")).Select(a => a.time).ToArray();
+		Assert.Equal(2, clicks.Length);
+		Assert.True(clicks[1] > clicks[0], "the resume click restarted: " + string.Join(" ", clicks));
+		Engine.LoadScene("aGenTrack");
+		game.Step(10);
 	}
 
 	[Fact]

@@ -127,6 +127,10 @@ public class RaceTests {
 		g.Tap("Race");
 		var st = g.State();
 		Assert.Equal(("1", "False", "0"), (st["state"], st["practiceMode"], st["seg"]));
+		// the practice runs leave the best race time alone: the first full race is a new best
+		Assert.True(g.WaitState(2, 5));
+		Assert.Equal("3", g.Drive(1200)["state"]);
+		Assert.Contains("New Personal Best !", g.EndScreen());
 	}
 
 	[Fact]
@@ -212,5 +216,11 @@ public class RaceTests {
 		var st = g.State();
 		Assert.Equal("True", st["crashed"]);
 		Assert.True(Vector3.Distance(start, P(st["pos"])) < 1, "reset to " + st["pos"]);	// the start of segment 0
+		// a practice run started next begins with the crash cleared, as a race does
+		g.Do("key D up");
+		g.Do("key O down"); g.Do("frames 2"); g.Do("key O up");
+		g.StopToMenu();
+		g.Tap("Practice Stage 1");
+		Assert.Equal(("1", "False"), (g.State()["state"], g.State()["crashed"]));
 	}
 }

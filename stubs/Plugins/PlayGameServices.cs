@@ -45,8 +45,9 @@ public static class GPGManager
 
 public static class PlayGameServices
 {
-	// The local player: name (also its ID) from environment variable PLAYER_NAME, default "Player".
+	// The local player: name from environment variable PLAYER_NAME, default "Player"; its ID is another string, as on the service.
 	static readonly string playerName = Environment.GetEnvironmentVariable("PLAYER_NAME") ?? "Player";
+	static string idOf(string name) { return "id-" + name; }
 	static bool signedIn;
 	static bool debugLog;
 
@@ -80,7 +81,7 @@ public static class PlayGameServices
 	public static GPGPlayerInfo getLocalPlayerInfo()
 	{
 		if (!signedIn) return null;
-		return new GPGPlayerInfo { name = playerName, playerId = playerName, title = "" };
+		return new GPGPlayerInfo { name = playerName, playerId = idOf(playerName), title = "" };
 	}
 
 	static void keep(string lb, string name, long score)
@@ -88,7 +89,7 @@ public static class PlayGameServices
 		if (!boards.ContainsKey(lb)) boards[lb] = new Dictionary<string, GPGScore>();
 		GPGScore old;
 		if (boards[lb].TryGetValue(name, out old) && old.value <= score) return;
-		boards[lb][name] = new GPGScore { playerId = name, displayName = name, value = score };
+		boards[lb][name] = new GPGScore { playerId = idOf(name), displayName = name, value = score };
 	}
 
 	// The leaderboard ranked: lowest first, rank from 1; copies, so answers do not change later.
@@ -122,8 +123,8 @@ public static class PlayGameServices
 		log("loadCurrentPlayerLeaderboardScore " + leaderboardId);
 		PluginDevice.Later(() => {
 			if (!signedIn || offline()) { GPGManager.playerScoreFailed("not signed in"); return; }
-			GPGScore mine = ranked(leaderboardId).Find(s => s.playerId == playerName);
-			if (mine == null) mine = new GPGScore { playerId = playerName, displayName = playerName, rank = -1, value = -1, formattedScore = "" };
+			GPGScore mine = ranked(leaderboardId).Find(s => s.playerId == idOf(playerName));
+			if (mine == null) mine = new GPGScore { playerId = idOf(playerName), displayName = playerName, rank = -1, value = -1, formattedScore = "" };
 			GPGManager.playerScore(mine);
 		});
 	}

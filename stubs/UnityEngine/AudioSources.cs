@@ -40,6 +40,7 @@ public sealed class AudioSource : Behaviour {
 		set { playTime = value; startTime = Time.time; }
 	}
 
+	public bool isPlaying { get { return playing && !paused && (loop || clip != null && time < clip.length); } }
 	public void Play() {
 		if (paused) { paused = false; startTime = Time.time; return; }
 		playing = true; playTime = 0f; startTime = Time.time;
