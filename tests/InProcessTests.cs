@@ -6,7 +6,8 @@ using Xunit;
 
 // Starts the host's scenes inside the test process, for what a test's own call must do:
 // spawn the sprites only a fast device makes, move a far object up close, answer the billing stand-in
-// as paid, stream the track's last segments, drop the car under the road and press the cheap car rig's pedal.
+// as paid, read the sounds, stream the track's last segments, drop the car under the road and press the
+// cheap car rig's pedal.
 public sealed class InProcessGame {
 	public readonly StringWriter log = new StringWriter();	// the game's Debug.Log lines
 
@@ -51,8 +52,9 @@ public sealed class InProcessGame {
 }
 
 // Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), the distance fade and the track's last segments, job 7's paid purchase, which unlocks job 4's
-// Down-Hill run, job 6's view of a falling car and job 17's cheap car rig driven by its pedal.
+// never is), the distance fade and the track's last segments, job 5's sounds held by a pause, job 7's paid
+// purchase, which unlocks job 4's Down-Hill run, job 6's view of a falling car and job 17's cheap car rig
+// driven by its pedal.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -75,6 +77,22 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 		game.Step(300);
 		Assert.Equal(0, mesh.vertexCount);
 		Assert.False(dirt);
+	}
+
+	// play goes on with the sounds the pause held, and starts no other sound over
+	[Fact]
+	public void ResumeGoesOnWithThePausedSoundsOnly() {
+		game.Menu();	// whichever test ran before
+		game.Tap("Race");
+		Assert.True(game.WaitState(2, 5));
+		game.Step(60);
+		game.Tap("icon_pause");	// its click is held by the pause
+		game.Step(60);
+		game.Tap("icon_play");	// its click starts a frame before play goes on
+		float[] clicks = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.enabled && a.name.EndsWith("(MenuSound)")).Select(a => a.time).ToArray();
+		Assert.Equal(2, clicks.Length);
+		Assert.True(clicks[1] > clicks[0], "the resume click restarted: " + string.Join(" ", clicks));
+		game.Menu();
 	}
 
 	[Fact]
