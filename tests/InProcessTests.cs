@@ -51,10 +51,9 @@ public sealed class InProcessGame {
 	}
 }
 
-// Job 16, the sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone
-// never is), the distance fade and the track's last segments, job 5's sounds held by a pause, job 7's paid
-// purchase, which unlocks job 4's Down-Hill run, job 6's view of a falling car and job 17's cheap car rig
-// driven by its pedal.
+// The sprite manager (wheel-slip dirt is spawned only on fast devices, which this phone never is),
+// the distance fade and the track's last segments, the sounds held by a pause, a paid purchase, which
+// unlocks the Down-Hill run, the view of a falling car and the cheap car rig driven by its pedal.
 public class InProcessTests : IClassFixture<InProcessGame> {
 	readonly InProcessGame game;
 	public InProcessTests(InProcessGame game) { this.game = game; }
@@ -150,7 +149,7 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 	}
 
 	[Fact]
-	public void Job16_TrackStreamsObjectsUpToTheLastSegment() {
+	public void TrackStreamsObjectsUpToTheLastSegment() {
 		trackGenerator tg = GameObject.Find("a-TrackGenerator").GetComponent<trackGenerator>();
 		tg.updateTrackSegments(145, true);	// a section set up near the finish
 		tg.updateTrackSegments(149, false);	// the car on the last segment
@@ -161,7 +160,7 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 	}
 
 	[Fact]
-	public void Job6_FellViewLevelsOutGraduallyWhileTheCarFalls() {
+	public void FellViewLevelsOutGraduallyWhileTheCarFalls() {
 		game.Menu();
 		game.Tap("Race");
 		Assert.True(game.WaitState(2, 5));
@@ -177,7 +176,7 @@ public class InProcessTests : IClassFixture<InProcessGame> {
 	}
 
 	[Fact]
-	public void Job17_CheapCarReversesStraight() {
+	public void CheapCarReversesStraight() {
 		Engine.LoadScene("viewer");
 		game.Step(5);
 		Rigidbody car = GameObject.Find("ViewerCar").rigidbody;

@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 using static Game;
 
-// Jobs 1 (demo checks), 10 (options, help, reset), 11 (More Games), 12 (settings kept), 16 (scene scripts), 17 (viewer).
+// The demo checks, options, help and reset, More Games, settings kept, the scene scripts and the viewer.
 public class MenuTests {
 	static readonly string[] expiredScreen = { "menuTitleLogo", "Demo Expired." };
 
@@ -21,7 +21,7 @@ public class MenuTests {
 	[InlineData(-400, true)]	// a past year
 	[InlineData(-1, true)]		// the day after the expiry day
 	[InlineData(0, false)]		// still valid on the expiry day itself
-	public void Job1_DemoExpiresByDate(int days, bool expired) {
+	public void DemoExpiresByDate(int days, bool expired) {
 		DateTime d = DateTime.Today.AddDays(days);
 		using var g = new Game(null, "INSPECTOR", "MainLoop_Script.demoExpireON=true;MainLoop_Script.demoExpireYear=" + d.Year
 			+ ";MainLoop_Script.demoExpireMonth=" + d.Month + ";MainLoop_Script.demoExpireDay=" + d.Day);
@@ -34,7 +34,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job1_DemoExpiresAfterDemoRunsStartsAndResumes() {
+	public void DemoExpiresAfterDemoRunsStartsAndResumes() {
 		const string inspector = "MainLoop_Script.DEMO_RUNS=2";
 		string prefs;
 		using (var g = new Game(null, "INSPECTOR", inspector)) {
@@ -55,7 +55,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job10_OptionsSlidersAndModesAreSavedOnExit() {
+	public void OptionsSlidersAndModesAreSavedOnExit() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("Options");
@@ -77,7 +77,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job10_HelpShowsTipsAndCreditsAndExits() {
+	public void HelpShowsTipsAndCreditsAndExits() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("Options");
@@ -92,7 +92,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job10_ResetRestoresAndSavesTheDefaults() {
+	public void ResetRestoresAndSavesTheDefaults() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("Options");
@@ -110,7 +110,7 @@ public class MenuTests {
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void Job11_MoreGamesOpensTheUrlOnlyOnline(bool offline) {
+	public void MoreGamesOpensTheUrlOnlyOnline(bool offline) {
 		using var g = offline ? new Game(null, "OFFLINE", "1") : new Game();
 		g.WaitMenu();
 		g.Tap("More Games");
@@ -120,7 +120,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job12_SettingsAndGarageSurviveSceneReloadAndRestart() {
+	public void SettingsAndGarageSurviveSceneReloadAndRestart() {
 		string prefs;
 		using (var g = new Game()) {
 			g.WaitMenu();
@@ -148,7 +148,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job16_TrackScriptsRunThroughARaceWithoutFaults() {
+	public void TrackScriptsRunThroughARaceWithoutFaults() {
 		using var g = new Game();
 		g.WaitMenu();
 		Assert.Contains(g.log, l => l.EndsWith("GenerateTrack() finished OK!"));
@@ -164,7 +164,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job16_TrackGeneratedAtRunTimeReplacesTheScenesTrack() {
+	public void TrackGeneratedAtRunTimeReplacesTheScenesTrack() {
 		using var g = new Game(null, "INSPECTOR", "trackGenerator.genAtRunTime=true");
 		g.WaitMenu();
 		Assert.Equal("0-5", g.State()["streamed"]);	// the menu's trees stand on the new track
@@ -174,7 +174,7 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void Job17_ViewerOrbitsWithAFingerAndTogglesTheCockpit() {
+	public void ViewerOrbitsWithAFingerAndTogglesTheCockpit() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Do("load viewer");

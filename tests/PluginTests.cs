@@ -1,4 +1,4 @@
-// Jobs 7 (garage purchase path), 8 (achievements), 9 (leaderboard list), 13 (ads), 14 (joypad and iCade), and the purchase, score and ad rules under them.
+// The garage purchase path, achievements, the leaderboard list, ads, joypad and iCade, and how purchases, scores and ads behave.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// Jobs 15 (SQL test panel), 2 (a new best race is uploaded), 9 (leaderboard ghost download) and their error paths.
+// The SQL test panel, the upload of a new best race, the leaderboard's ghost download and their error paths.
 using System;
 using System.Collections.Generic;
 using System.Linq;

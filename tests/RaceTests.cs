@@ -5,7 +5,7 @@ using System.Numerics;
 using Xunit;
 using static Game;
 
-// Jobs 2 (race, finish, best time and race, water, crash-out reset, reverse), 3 (ghost race, splits), 4 (practice, Down-Hill lock), 5 (pause), 6 (camera views).
+// The race (finish, best time and race, water, crash-out reset, reverse), the ghost race and its splits, practice and the Down-Hill lock, pause, camera views.
 public class RaceTests {
 	static float[] V(string s) => s.Split(',').Select(F).ToArray();
 
@@ -34,7 +34,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job2And3_RaceSavesNewBest_GhostRaceReplaysItWithSplits_SlowerRunKeepsBest() {
+	public void RaceSavesNewBest_GhostRaceReplaysItWithSplits_SlowerRunKeepsBest() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("icon_ghost");	// no recording yet: the ghost icon starts nothing
@@ -89,7 +89,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job4_ArrowsPickStage_StagesRunTheirSection_FinishStoresLocalBest_DownHillLockedWithoutCar() {
+	public void ArrowsPickStage_StagesRunTheirSection_FinishStoresLocalBest_DownHillLockedWithoutCar() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("icon_up");
@@ -134,7 +134,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job2_WaterIsGameOver() {
+	public void WaterIsGameOver() {
 		using var g = new Game();
 		g.WaitMenu();
 		g.Tap("icon_up");
@@ -149,7 +149,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job5_PauseButtonAndKeyStopTime_PlayResumes_AppResumePauses_StopQuitsToMenu() {
+	public void PauseButtonAndKeyStopTime_PlayResumes_AppResumePauses_StopQuitsToMenu() {
 		using var g = Race();
 		g.Do("seconds 2");
 		g.Tap("icon_pause");
@@ -178,7 +178,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Job6_CameraButtonCyclesInCarAndTwoChaseViews() {
+	public void CameraButtonCyclesInCarAndTwoChaseViews() {
 		using var g = Race();
 		var views = new List<(string, float)>();	// camera, its distance from the car
 		for (int i = 0; i < 4; i++) {
@@ -193,7 +193,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Rule_EbrakeSlowsAtSpeedAndReversesAtAStop() {
+	public void EbrakeSlowsAtSpeedAndReversesAtAStop() {
 		using var g = Race();
 		g.Do("seconds 1.5");
 		float v0 = g.Num("speed");
@@ -205,7 +205,7 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void Rule_CrashOutResetsAWedgedCarOntoTheRoad() {
+	public void CrashOutResetsAWedgedCarOntoTheRoad() {
 		using var g = Race();
 		Vector3 start = P(g.State()["pos"]);
 		g.Do("key D down");	// into the right-hand wall, auto-gas pushing

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 1: the start, the main menu and the demo checks.
+// The start and the main menu.
 public class StartTests {
 	[Fact]
 	public void StartShowsTheMainMenu() {
