@@ -18,11 +18,11 @@ public partial class MainLoop_Script : MonoBehaviour {
 				logMessage("using passed in race string");
 				string[] storedArray = storedRace.Split(","[0]);
 				
-				double consoleArraySize = storedArray.Length;
+				double fieldCount = storedArray.Length;
 				// Each recorded frame spans 8 comma-separated fields, so the frame count is the
 				// field count divided by 8, rounded down; for example, 803 fields give 100 frames
 				// and the trailing 3 are ignored.
-				int recordedArraySize = ( int ) System.Math.Floor( consoleArraySize / 8);
+				int recordedArraySize = ( int ) System.Math.Floor( fieldCount / 8);
 				Debug.Log(ghostName+"'s stored RACE has "+recordedArraySize+" STORED frames");
 				Debug.Log("race := "+storedRace);
 
@@ -136,13 +136,13 @@ public partial class MainLoop_Script : MonoBehaviour {
         float bW = 128f*butScale*butSize;
         float bDist = bW*1.25f;
         
-		float yLoc = sw-bW/2f;
+		float xLoc = sw-bW/2f;
 		float yLocTop = sh - bW/2f;
         
 		if ( opt_steer == 0) {
-            yLoc = 0f;   
+            xLoc = 0f;   
         }else{
-            yLoc = sw-(bW+bDist);
+            xLoc = sw-(bW+bDist);
         }
 
         if (SmoothFollowCam.cameraSel == 0) {     
@@ -188,13 +188,13 @@ public partial class MainLoop_Script : MonoBehaviour {
             GUI.color = new Color(1f,1f,1f,oVal);
             if(! myJoypad.iCade ) {
                 // Skipped on an iCade, where no touch buttons are drawn.
-                int left = quickBut2(icon_left_off, icon_left,yLoc ,yLocTop ,butSize, butSize, false, true );
+                int left = quickBut2(icon_left_off, icon_left,xLoc ,yLocTop ,butSize, butSize, false, true );
                 if (left!=0) {
                     input_steer = -1f;
                 }
 			
-                int w = quickBut2( icon_right_off, icon_right, yLoc+bDist+5, yLocTop, butSize, butSize, false, true);
-                if (w!=0) {
+                int right = quickBut2( icon_right_off, icon_right, xLoc+bDist+5, yLocTop, butSize, butSize, false, true);
+                if (right!=0) {
                     input_steer = 1f;
                 }
             }
@@ -205,9 +205,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 			butSize = 1.25f;
             float texW = icon_wheel.width*butScale*butSize;
             if (opt_steer == 0) {
-                yLoc = texW*0.5f + 10*butScale;
+                xLoc = texW*0.5f + 10*butScale;
             } else {
-                yLoc = sw - (texW*0.5f + 10*butScale);
+                xLoc = sw - (texW*0.5f + 10*butScale);
             }
             yLocTop = sh-15f*butScale;
             float tbW=icon_wheel.width*butSize*butScale;
@@ -217,16 +217,16 @@ public partial class MainLoop_Script : MonoBehaviour {
             // inside the car.
             if (SmoothFollowCam.cameraSel>0) {
             	yLocTop -= tbH/2f;
-                GUI.DrawTexture(new Rect(yLoc-7,yLocTop-15,14,14), icon_dn_on);
+                GUI.DrawTexture(new Rect(xLoc-7,yLocTop-15,14,14), icon_dn_on);
 
-                yLoc -= texW/2f;
+                xLoc -= texW/2f;
                 Matrix4x4 matrixBackup = GUI.matrix;
                  
                 float rotDeg = playerCar.getSteerInput()*70f;
 
-				GUIUtility.RotateAroundPivot(rotDeg,new Vector2(yLoc+tbW/2f,yLocTop+tbH/2f)); 
+				GUIUtility.RotateAroundPivot(rotDeg,new Vector2(xLoc+tbW/2f,yLocTop+tbH/2f)); 
 
-                GUI.DrawTexture(new Rect(yLoc,yLocTop,tbW,tbH), icon_wheel);
+                GUI.DrawTexture(new Rect(xLoc,yLocTop,tbW,tbH), icon_wheel);
                 // Restores the matrix so the rotation affects only the wheel texture.
                 GUI.matrix = matrixBackup;
             }
@@ -243,7 +243,7 @@ public partial class MainLoop_Script : MonoBehaviour {
             } else { // not using gyro
                 input_steer = 0f;
                 
-                Vector2 mvT = tch.getTouchBox(yLoc, yLocTop,tbW,tbH,20f);
+                Vector2 mvT = tch.getTouchBox(xLoc, yLocTop,tbW,tbH,20f);
                 if (mvT.x>=0f) {
                     // mvT.x is taken as 0–1 across the wheel box and mapped to -1..1; a negative x
                     // counts as no touch.
@@ -333,9 +333,9 @@ public partial class MainLoop_Script : MonoBehaviour {
         
         // The brake button sits on the side opposite the steering controls.
         if (opt_steer == 0) {
-            yLoc = sw - bW/2;
+            xLoc = sw - bW/2;
         } else {
-            yLoc = 0;
+            xLoc = 0;
         }
         
         GUI.color = new Color(1f,1f,1f,oVal);
@@ -392,9 +392,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 
         if (! myJoypad.iCade) {	
             if (storeRev) {
-                q = quickBut2(icon_reverse_off,icon_reverse,yLoc-bOff,yLocTop ,butSize,butSize, true, true);
+                q = quickBut2(icon_reverse_off,icon_reverse,xLoc-bOff,yLocTop ,butSize,butSize, true, true);
             }else{
-                q = quickBut2(icon_eBrake_off,icon_eBrake,yLoc-bOff,yLocTop ,butSize,butSize, true, true);
+                q = quickBut2(icon_eBrake_off,icon_eBrake,xLoc-bOff,yLocTop ,butSize,butSize, true, true);
             }
             if (q!=0) {
                 input_eBrake = true;
@@ -449,9 +449,9 @@ public partial class MainLoop_Script : MonoBehaviour {
 
     void renderLoadingScreen() {
         GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height), menuTitleScreen );
-        int sw = Screen.width/20;
-        int sh = Screen.height*19/20;
-        GUI.Label(new Rect(sw,sh,Screen.width,60), new GUIContent("Loading..."), textLargeStyle);
+        int x = Screen.width/20;
+        int y = Screen.height*19/20;
+        GUI.Label(new Rect(x,y,Screen.width,60), new GUIContent("Loading..."), textLargeStyle);
     }
     
     void OnGUI() {
@@ -565,7 +565,7 @@ public partial class MainLoop_Script : MonoBehaviour {
     // The name falls back to the player ID, and if both are empty, the ID itself is set to
     // "noName".
     if (username == string.Empty)
-        username = username = playerIDstring;
+        username = playerIDstring;
 
     if (username == string.Empty)
         username = playerIDstring = "noName";

@@ -29,31 +29,31 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		string exitString = "Exit";
 		
-		bool showMenuBut2 = Input.GetButton("Pause");
+		bool pauseHeld = Input.GetButton("Pause");
 		
 		if (myJoypad.iCade)
 		{
 			if (iCadeBinding.state.ButtonG || iCadeBinding.state.ButtonH  )
 			{
-				showMenuBut2 = true;
+				pauseHeld = true;
 			}
 		}
 		
 		bool goPause = false;
-		if (showMenuBut2 && !oldPauseVar)
+		if (pauseHeld && !oldPauseVar)
 		{
 			goPause = true;
 		}
-		oldPauseVar = showMenuBut2;
+		oldPauseVar = pauseHeld;
 
 		// Any pause request gathered above from the "Pause" button or iCade buttons is cleared
 		// here, so neither ever pauses the game; the on-screen pause button and the O/L keys are
 		// what still set goPause below.
 		goPause = false;
-		showMenuBut2 = false;
+		pauseHeld = false;
 		oldPauseVar = false;
 
-		int button1 = 0;
+		int stopButton = 0;
 
 		switch (gameState)
 		{
@@ -76,10 +76,10 @@ public partial class MainLoop_Script : MonoBehaviour
 				float but_scale = 0.75f; 
 				float but_width = icon_stop.width * but_scale * butScale;
 				
-				int button0 = quickBut2(icon_play, icon_play_on, sw - but_width * 0 , 0, but_scale, but_scale, false, true);
-				button1 = quickBut2(icon_stop, icon_stop_on, sw - (but_width * 2  + 30), 0, but_scale, but_scale, false, true);
+				int playButton = quickBut2(icon_play, icon_play_on, sw - but_width * 0 , 0, but_scale, but_scale, false, true);
+				stopButton = quickBut2(icon_stop, icon_stop_on, sw - (but_width * 2  + 30), 0, but_scale, but_scale, false, true);
 				
-				if ((button0 & 4) == 4 || goPause)
+				if ((playButton & 4) == 4 || goPause)
 				{
 					// Touch flags are cleared and a tap delay set so the same tap that pressed
 					// this button is not read again by other controls on the next frame.
@@ -94,7 +94,7 @@ public partial class MainLoop_Script : MonoBehaviour
 					tch.touchTapDelay = 0.2f;
 				}
 				
-				if ((button1 & 4) == 4)
+				if ((stopButton & 4) == 4)
 				{
 					tch.touchTap = false;
 					tch.touchDown = false;
@@ -160,13 +160,13 @@ public partial class MainLoop_Script : MonoBehaviour
 		if (showMenuBut)
 		{
 			float but_scale = 0.75f; 
-			button1 = quickBut2(icon_stop, icon_stop_on, sw, 0, but_scale, but_scale, true, true);
+			stopButton = quickBut2(icon_stop, icon_stop_on, sw, 0, but_scale, but_scale, true, true);
 		}
 		
 		
 		// Bit 4 of the returned flags marks a completed press; the same stop handler serves the
 		// pause menu and the finish and game-over screens.
-		if ((button1 & 4)== 4)
+		if ((stopButton & 4)== 4)
 		{
 			PlayMenuSound(sound_menuAccept, 1, opt_sound_vol * menuClickVolMult);
 			if (paused)
@@ -174,7 +174,7 @@ public partial class MainLoop_Script : MonoBehaviour
 				StartCoroutine(PauseGame(false));
 			}
 			
-			button1 = 0;
+			stopButton = 0;
 			
 			// The car is reset and the camera told three times to update so it settles on the
 			// reset car before the level reloads.
@@ -211,7 +211,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		
 		
-		float lastshadow = 2;
+		float shadowOffset = 2;
 		string timeString = "00:00:00";
 		if (gameState == 1)
 		{
@@ -253,8 +253,8 @@ public partial class MainLoop_Script : MonoBehaviour
 				}
 				
 				GUI.color = Color.black;
-				GUI.Label(new Rect(lastshadow, 2 + sh / 2 - 60 , sw / 2, 60), leftName, customCenteredLabel);;
-				GUI.Label(new Rect(lastshadow, 2 + sh / 2 - 30 , sw, 60), "Vs", customCenteredLabel);;
+				GUI.Label(new Rect(shadowOffset, 2 + sh / 2 - 60 , sw / 2, 60), leftName, customCenteredLabel);;
+				GUI.Label(new Rect(shadowOffset, 2 + sh / 2 - 30 , sw, 60), "Vs", customCenteredLabel);;
 				GUI.Label(new Rect(2 + sw / 2, 2 + sh / 2 - 60 , sw / 2, 60), ghostName, customCenteredLabel);
 				
 				GUI.color = Color.white;
@@ -263,8 +263,8 @@ public partial class MainLoop_Script : MonoBehaviour
 				GUI.Label(new Rect(sw / 2, sh / 2 - 60 , sw / 2, 60), ghostName, customCenteredLabel);
 
 				GUI.color = Color.black;
-				GUI.Label(new Rect(lastshadow, sh / 2 , lastshadow + sw / 2, 50), bestTimestr, customCenteredLabel);
-				GUI.Label(new Rect(lastshadow + sw / 2, 2 + sh / 2 , sw / 2, 50), ghostTimestr, customCenteredLabel);
+				GUI.Label(new Rect(shadowOffset, sh / 2 , shadowOffset + sw / 2, 50), bestTimestr, customCenteredLabel);
+				GUI.Label(new Rect(shadowOffset + sw / 2, 2 + sh / 2 , sw / 2, 50), ghostTimestr, customCenteredLabel);
 				
 				GUI.color = Color.white;
 				GUI.Label(new Rect(0, sh / 2 , sw / 2, 50), bestTimestr, customCenteredLabel);
@@ -297,8 +297,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		if (gameState != 4 || freeDrive)
 		{
-			int timerPos =3;
-			timerPos = 50;
+			int timerPos = 50;
 			GUI.color = Color.black; 
 			GUI.Label(new Rect(timerPos + 2, 5, 150, 26), timeString, customGearBox);;
 			GUI.color = Color.white; 
@@ -361,11 +360,11 @@ public partial class MainLoop_Script : MonoBehaviour
 			}
 			
 			
-			float AAraceTimer = raceTimer;
+			float raceTimerHundredths = raceTimer;
 			// Race time converted to whole hundredths for the leaderboard, e.g. 412.347 s becomes
 			// 41234.
-			AAraceTimer *= 100;
-			int AAracecentisecs =(int) AAraceTimer;
+			raceTimerHundredths *= 100;
+			int raceCentisecs =(int) raceTimerHundredths;
 			
 			
 			if (!freeDrive)//online race mode
@@ -430,7 +429,7 @@ public partial class MainLoop_Script : MonoBehaviour
 							Debug.Log("Send Practice Score to Leaderboard");
 							Debug.Log("    time seconds = " + raceTimer);
 							
-							GCpostScore(AAracecentisecs);
+							GCpostScore(raceCentisecs);
 							
 							if (downhill)
 							{
@@ -481,9 +480,9 @@ public partial class MainLoop_Script : MonoBehaviour
 						
 						Debug.Log("Send Score to Leaderboard");
                         Debug.Log("    time seconds = " + raceTimer);
-                        Debug.Log("    to database = " + AAracecentisecs);
+                        Debug.Log("    to database = " + raceCentisecs);
 						
-						GCpostScore(AAracecentisecs);
+						GCpostScore(raceCentisecs);
 						
 						//achievements
 						if (raceTimer > 25 && !sentScore)
@@ -562,18 +561,16 @@ public partial class MainLoop_Script : MonoBehaviour
 							
 							// Each achievement check overwrites awardedText, so only the last one
 							// awarded is shown and posted.
-							int AAracecentisecs2 = AAracecentisecs;
-							
 							Debug.Log("NEW BEST!!!!!!!!!! score:" + 
-							          AAracecentisecs + "  timeDiff:" + 
+							          raceCentisecs + "  timeDiff:" + 
 							          lastTimeDiff + "    NEW BEST!!!!!!!!!!!");
 							
 							// Recording is stopped before the run is cached, so the stored ghost
 							// is the run that just finished.
 							playerCar.SetRecorder(false);
-							playerCar.cacheRecordedRace(AAracecentisecs2);
+							playerCar.cacheRecordedRace(raceCentisecs);
 							
-							SaveBestNewRaceToPrefs(AAracecentisecs2, PlayerCar_Script.recordString);
+							SaveBestNewRaceToPrefs(raceCentisecs, PlayerCar_Script.recordString);
 							
 							// Only times under leadboardCutOffTime are uploaded as a ghost; slower
 							// bests are kept locally only.
@@ -615,7 +612,7 @@ public partial class MainLoop_Script : MonoBehaviour
 			{
 				blackBoxLength = 470;
 				GUI.color = new Color(0f, 0f, 0f, 0.7f);
-				GUI.Label(new Rect(xCenter - blackBoxLength / 2 + lastshadow, yCenter + 30 + 75 + lastshadow, blackBoxLength, 50), "New Personal Best !", customCenteredLabel);
+				GUI.Label(new Rect(xCenter - blackBoxLength / 2 + shadowOffset, yCenter + 30 + 75 + shadowOffset, blackBoxLength, 50), "New Personal Best !", customCenteredLabel);
 				GUI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 				GUI.Label(new Rect(xCenter - blackBoxLength / 2, yCenter + 30 + 75, blackBoxLength, 50), "New Personal Best !", customCenteredLabel);
 				
@@ -635,7 +632,7 @@ public partial class MainLoop_Script : MonoBehaviour
 					"'";
 				
 				GUI.color = new Color(0f, 0f, 0f, 0.7f);
-				GUI.Label(new Rect(xCenter - blackBoxLength / 2 + lastshadow, yCenter + lastshadow, blackBoxLength, 50), labeltext, customCenteredLabel);
+				GUI.Label(new Rect(xCenter - blackBoxLength / 2 + shadowOffset, yCenter + shadowOffset, blackBoxLength, 50), labeltext, customCenteredLabel);
 				
 				GUI.color = new Color(0.25f, 0.75f, 0.25f, 1.0f);
 				GUI.Label(new Rect(xCenter - blackBoxLength / 2, yCenter, blackBoxLength, 50), labeltext, customCenteredLabel);
@@ -646,8 +643,7 @@ public partial class MainLoop_Script : MonoBehaviour
 			
 		else if (gameState == 4)//gameover
 		{
-			int xCenter = 140*2;
-			xCenter = sw/2;
+			int xCenter = sw/2;
 			int yCenter = sh/5;
 			float fc = 4;
 			
@@ -664,12 +660,12 @@ public partial class MainLoop_Script : MonoBehaviour
 			int xPos = sw * 4 / 16;
 			int yPos = 0;
 			int speed = (int) playerCar.carSpeed;
-			string srln = speed.ToString();
+			string speedText = speed.ToString();
 			
 			textStyle.normal.textColor = Color.black;
-			GUI.Box(new Rect(xPos + 2, yPos + 2, 100 , 60), srln, textStyle);
+			GUI.Box(new Rect(xPos + 2, yPos + 2, 100 , 60), speedText, textStyle);
 			textStyle.normal.textColor = Color.white;
-			GUI.Box(new Rect(xPos, yPos, 100 , 60), srln, textStyle);
+			GUI.Box(new Rect(xPos, yPos, 100 , 60), speedText, textStyle);
 					
 			textStyle.normal.textColor = orignalCol;
 		}
@@ -713,17 +709,17 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		GameObject tempAudio = new GameObject("Temporary GameObject (MenuSound)");
 		
-		AudioSource clip  = tempAudio.AddComponent<AudioSource>();
-		clip.clip = sound;
-		clip.volume = vol; 
-		clip.pitch = pit;
+		AudioSource source  = tempAudio.AddComponent<AudioSource>();
+		source.clip = sound;
+		source.volume = vol; 
+		source.pitch = pit;
 		
 		// Parenting to the game camera keeps the sound at the listener even if the camera moves
 		// during playback.
 		tempAudio.transform.parent = gameCam.transform;
 		
 		tempAudio.transform.position = gameCam.transform.position;
-		clip.Play();
+		source.Play();
 		// The temporary object is destroyed 0.1 s after the clip length, so a clip played at a
 		// pitch below 1 can be cut off before it ends.
 		Destroy(tempAudio, sound.length + 0.1f);
@@ -735,20 +731,20 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		GameObject tempAudio = new GameObject("Temporary GameObject (MenuSound)");
 		
-		AudioSource clip  = tempAudio.AddComponent<AudioSource>();
-		clip.clip = sound;
-		clip.volume = vol; 
-		clip.pitch = pit; 
-		clip.loop = true;
+		AudioSource source  = tempAudio.AddComponent<AudioSource>();
+		source.clip = sound;
+		source.volume = vol; 
+		source.pitch = pit; 
+		source.loop = true;
 		
 		tempAudio.transform.parent = gameCam.transform;
 		
 		tempAudio.transform.position = gameCam.transform.position;
-		clip.Play();
+		source.Play();
 		
 		// The looping source is never destroyed here, so the caller owns the returned source and
 		// must stop or destroy it.
-		return clip;
+		return source;
 	
 	}
 	

@@ -227,7 +227,7 @@ public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 		GUI.color = new Color(1,1,1,1);
 		
 		//*******************************
-		bool enableGarageButton = true;
+		bool enablePracticeButton = true;
 		GUI.color = Color.white;
 		
 		// practiceStage runs from 0 to 3. Stages 0 to 2 are shown as 1 to 3, and 3 is the
@@ -236,13 +236,12 @@ public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 		if(practiceStage == 3) {
 			strPractice = "Down-Hill Mayhem";
 			
-			// Down-hill stays locked until it is unlocked or a car is bought. Despite its name,
-			// enableGarageButton gates the practice start here.
+			// Down-hill stays locked until it is unlocked or a car is bought.
 			if(unlockDownHill || bought_car > 0) {
 				GUI.color = new Color(1,1,1,1);
 			} else {
 				GUI.color = new Color(0.5f,0.5f,0.5f,1);
-				enableGarageButton = false;
+				enablePracticeButton = false;
 			}
 		}
 		buttonTouched = tch.checkTouch(xStart,yStart,345.0f*scScale,yOff,3.0f);
@@ -250,7 +249,7 @@ public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 
 		GUI.Label(new Rect(xStart,yStart,365.0f*scScale,yOff),new GUIContent(strPractice,"Practice a section of track"),bStyle);
 		
-		if(enableGarageButton && (buttonTouched&1)==1) {
+		if(enablePracticeButton && (buttonTouched&1)==1) {
 			Debug.Log("pressed start race button");
 			menuIdleTime = 0;
 			StopSpinCam();
@@ -330,8 +329,7 @@ public partial class MainLoop_Script : MonoBehaviour { // MAIN Loop Controller
 
 		xOff = xStart+385*scScale+30;
 
-		float yTop = yStart;
-		yTop = yStart+yOff/2.0f;
+		float yTop = yStart+yOff/2.0f;
 		GUI.color = new Color(0.5f,0.5f,0.5f,0.5f);
 		if(canUseGameCenter || canUsePlayServices) {
 			GUI.color = new Color(1,1,1,1);

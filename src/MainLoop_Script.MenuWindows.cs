@@ -128,18 +128,18 @@ public partial class MainLoop_Script : MonoBehaviour
 
 		if (bought_susp == 1)
 		{
-			float		t_slide_up = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), mod_susp, 0.00f, 1.00f);
+			float		slideVal = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), mod_susp, 0.00f, 1.00f);
 			
-			if (t_slide_up != mod_susp)
+			if (slideVal != mod_susp)
 			{
-				mod_susp = t_slide_up;	//  has adjusted slider
+				mod_susp = slideVal;	//  has adjusted slider
 				SetupSuspension ();
 			}
 		}
 		else
 		{
 			
-			float		t_slide_up = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f , 0.00f, 1.00f);
+			float		slideVal = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f , 0.00f, 1.00f);
 		}
 		
 		if (GUI.tooltip.ToLower ().Length > 0)
@@ -180,7 +180,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		}
 		else
 		{
-			float		t_slide_up = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
+			float		slideVal = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
 		}
 
 		if (GUI.tooltip.ToLower().Length>0)
@@ -224,7 +224,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		}
 		else
 		{
-			float		t_slide_up = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
+			float		slideVal = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
 		}
 
 
@@ -272,7 +272,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		}
 		else
 		{
-			float		t_slide_up = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
+			float		slideVal = GUI.HorizontalSlider (new Rect (ox + 200, oy + 5, LEFT_COL / 3, 20), 0.5f, 0.00f, 1.00f);
 		}
 
 		SetSpoilerAngle();
@@ -382,7 +382,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		drawx = posx;
 		drawy = (int)(windowRect.y + iconStoreHeader.height);
 		
-		itemsize = (int)((float)headerSize * 2.0f / 3.0f);
+		itemsize = (int)(headerSize * 2.0f / 3.0f);
 		
 		
 		const int checkSize = 32;
@@ -493,13 +493,13 @@ public partial class MainLoop_Script : MonoBehaviour
 		int size = 50;
 		int wwidth =  winw - 30;
 		int centerW = wwidth - (size);
-		int numAcross = (int)(centerW / 32);  
+		int numAcross = centerW / 32;  
 		int posx = size;
 		int posy = 15;
 		GUI.color = new Color(0.6f,0.6f, 0.6f);
 		GUI.DrawTexture(new Rect(posx, posy, 32, 32), icon_checker_left);
 		posx = posx + 32;
-		for (int num = 0; num < numAcross - 5; num++)
+		for (int i = 0; i < numAcross - 5; i++)
 		{
 		GUI.DrawTexture(new Rect(posx, posy , 32, 32), icon_checker_tile);
 			
@@ -512,16 +512,16 @@ public partial class MainLoop_Script : MonoBehaviour
 		// draw a title, if present
 		if (title != "")
 		{
-			GUIStyle customButS = textLargeStyle;
+			GUIStyle titleStyle = textLargeStyle;
 			if (sw >= 1900)
-				customButS = textGiantStyle;
+				titleStyle = textGiantStyle;
 			
-			Color safeC = customButS.normal.textColor;
-			customButS.normal.textColor = Color.black;
-			GUI.Label(new Rect(size+10+3,posy+4+3,winw /2,40), title, customButS);
-			customButS.normal.textColor = Color.white;
-			GUI.Label(new Rect(size+10,posy+4,winw /2,40), title, customButS);
-				customButS.normal.textColor = safeC;
+			Color safeC = titleStyle.normal.textColor;
+			titleStyle.normal.textColor = Color.black;
+			GUI.Label(new Rect(size+10+3,posy+4+3,winw /2,40), title, titleStyle);
+			titleStyle.normal.textColor = Color.white;
+			GUI.Label(new Rect(size+10,posy+4,winw /2,40), title, titleStyle);
+				titleStyle.normal.textColor = safeC;
 
 
 		}
@@ -547,9 +547,9 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		float		sxs = size * iconStoreExit.width * butScale;
 		
-		int t_via_checkwall = (int)tch.checkTouch (xx + windowRect.x, yy + windowRect.y, sxs, sxs, 0.0f);
+		int touchRes = tch.checkTouch (xx + windowRect.x, yy + windowRect.y, sxs, sxs, 0.0f);
 		
-		if ((t_via_checkwall & 4) == 4)
+		if ((touchRes & 4) == 4)
 		{
 			return (true);
 		}
@@ -638,7 +638,7 @@ public partial class MainLoop_Script : MonoBehaviour
 		float iOld = opt_sound_vol;
 		
 		opt_sound_vol = GUI.HorizontalSlider(new Rect(drawx + 15 + ((wwidth*2)/5), drawy + 4, wwidth/2 , itemsize-8),opt_sound_vol, 0.0f, 1.0f,sliderStyle,thumbStyle);
-		if ((opt_sound_vol != iOld) && ((float)(Mathf.Abs(opt_sound_vol - oldSvol)) > 0.05f))
+		if ((opt_sound_vol != iOld) && (Mathf.Abs(opt_sound_vol - oldSvol) > 0.05f))
 		{
 			PlayMenuSound(sfx_blip,  1.0f, opt_sound_vol);
 			oldSvol = opt_sound_vol;
@@ -889,8 +889,8 @@ public partial class MainLoop_Script : MonoBehaviour
 		
 		winw = Screen.width;
 		winh = Screen.height;
-		int posx = (int)(winw/2) - (int)(wwidth/2);
-		int posy = (int)(winh/2) - (int)(hheight/2);
+		int posx = winw/2 - wwidth/2;
+		int posy = winh/2 - hheight/2;
 		int headerHeight = wwidth - (bw*2);
 		windowRect = new Rect(posx, posy, wwidth, hheight);
 		
@@ -917,8 +917,8 @@ public partial class MainLoop_Script : MonoBehaviour
 		hheight = winh * 18 / 20;
 		}
 		
-		int posx = (int)(winw/2) - (int)(wwidth/2);
-		int posy = (int)(winh/2) - (int)(hheight/2);
+		int posx = winw/2 - wwidth/2;
+		int posy = winh/2 - hheight/2;
 		int headerHeight = wwidth - (bw*2);
 		
 		int boxw = wwidth - (bw*2);

@@ -44,11 +44,11 @@ public partial class MainLoop_Script : MonoBehaviour {
 		
 		// The vertical drag is halved before it scrolls the list. It is only applied further down,
 		// after drawing, so this frame draws with last frame's offset.
-		float dragx = tch.dragRaw.y/2f; 
+		float dragY = tch.dragRaw.y/2f; 
 		// While shutOutTimer runs, dragging does not scroll. This stops the touch that opened the
 		// screen from moving the list.
 		if (shutOutTimer>0){
-			dragx = 0;
+			dragY = 0;
 			shutOutTimer -= Time.deltaTime;	
 		}
 		
@@ -74,8 +74,8 @@ public partial class MainLoop_Script : MonoBehaviour {
 		}
 		
 		int ii=0;
-		int index1=0;
-		while( yOffset < screenHeight && index1<terminate ){
+		int row=0;
+		while( yOffset < screenHeight && row<terminate ){
 			
 			// Here tempfloat still holds the row height. Rows that lie wholly above the group's
 			// top edge are skipped without drawing.
@@ -86,17 +86,17 @@ public partial class MainLoop_Script : MonoBehaviour {
 
 				string playerName="PlayerName", formattedScore="00:00:00";
 				bool thisPlayerIsMe=false;
-				int localRank = index1;
+				int localRank = row;
 				
 				String rankS="Rank : "+localRank.ToString();
 				bool thisPlayerIsFriend=false;
 
 				
 				if (noScores){
-					if (index1 < 3) thisPlayerIsFriend=true;
-					if (index1==4) thisPlayerIsMe=true;
+					if (row < 3) thisPlayerIsFriend=true;
+					if (row==4) thisPlayerIsMe=true;
 				} else {
-					GPGScore gps = scoreListGP.ElementAt(index1);
+					GPGScore gps = scoreListGP.ElementAt(row);
 					playerName =  gps.displayName;
 					formattedScore = gps.formattedScore;
 					if (playerIDstring == gps.playerId) {
@@ -113,7 +113,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 				// up with no gaps.
 				if (friendsOnly) if (!thisPlayerIsFriend) if (!thisPlayerIsMe){
 					ii++;
-					index1++;
+					row++;
 					continue;
 				} 
 				
@@ -131,15 +131,14 @@ public partial class MainLoop_Script : MonoBehaviour {
 				// edge and centred vertically in the row.
 				Rect rankButRect = new Rect	(xoff+backWidth-(yBorder+qY),yOffset+halfBackHeight-qY/2,qY,qY);
 				if (raceGhostWaitDB){
-					if (raceGhostIDrank == index1){
+					if (raceGhostIDrank == row){
 					
 						if (raceGhostWaitTimer < 0 ) {
 							GUI.color = Color.red;
 						}else{
-							int dc = Time.frameCount;
 							// Bit 5 of the frame count flips every 32 frames, so the waiting row
 							// blinks green and white.
-							if ((dc&32)==32)GUI.color = Color.green;else GUI.color = Color.white;
+							if ((Time.frameCount&32)==32)GUI.color = Color.green;else GUI.color = Color.white;
 						}
 					} else GUI.color = new Color(0.25f,0.25f,0.25f,0.75f);
 					GUI.DrawTexture(rankButRect, achievIcons[1]);
@@ -161,7 +160,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 							PlayMenuSound(sound_menuAccept,1,opt_sound_vol*menuClickVolMult);
 							
 							raceGhostWaitDB=true;
-							raceGhostIDrank=index1;
+							raceGhostIDrank=row;
 							
 							// The wait lasts 40 seconds. Below 0 the row shows the time-out text,
 							// and below -5 the wait is cleared, which gives 5 seconds of error
@@ -171,7 +170,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 							
 							// The ghost is requested by display name, not by player id.
 							if (hsManager!=null)	StartCoroutine(hsManager.DB_getRace(ghostName));
-							Debug.Log("tapped player : "+index1+" "+playerName);
+							Debug.Log("tapped player : "+row+" "+playerName);
 							
 						} else {
 							PlayMenuSound(sound_menuClank,1,opt_sound_vol*menuClickVolMult);
@@ -195,12 +194,12 @@ public partial class MainLoop_Script : MonoBehaviour {
 				}
 				// While a ghost loads, every other row's text is dimmed to translucent black.
 				if (raceGhostWaitDB){
-					if (raceGhostIDrank != index1){
+					if (raceGhostIDrank != row){
 						textStyle.normal.textColor = new Color(0,0,0,0.75f);
 					} 
 				}
 				if (raceGhostWaitDB){
-					if (raceGhostIDrank == index1){
+					if (raceGhostIDrank == row){
 						if (raceGhostWaitTimer < 0 ) {
 							GUI.Label (new Rect( xoff+qX, yOffset+yBorder,backWidth,(int) (iconStoreBack.height*scale*butScale)), new GUIContent ("Server Time-Out."), textStyle );
 						} else {
@@ -227,7 +226,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 				textStyle.normal.textColor = ogt;
 				
 				if (thisPlayerIsFriend){
-					qY = (int) (backHeight/3);
+					qY = backHeight/3;
 					Rect starButRect = new Rect	(xoff+yBorder,yOffset+halfBackHeight-qY/2,qY,qY);
 					GUI.DrawTexture(starButRect, icon_friend);
 				}
@@ -237,18 +236,18 @@ public partial class MainLoop_Script : MonoBehaviour {
 			
 			ii++;
 			yOffset += backHeight;
-			index1++;
+			row++;
 		}
 		GUI.EndGroup();
 		
 		// The list can scroll until the last row ends half a row below the screen bottom. Top 80,
 		// half-row 50, 10 rows of 100 and a screen of 800 give 80+50+1000-800 = 330. Short lists
 		// clamp to 0.
-		int maxScroll =(int) (listTopY + halfBackHeight +terminate*backHeight - screenHeight);
+		int maxScroll = listTopY + halfBackHeight +terminate*backHeight - screenHeight;
 		if (maxScroll<0)maxScroll=0;
 
 		if (tch.touchDrag){
-			yScrollOff += dragx;
+			yScrollOff += dragY;
 			yScrollOff =Mathf.Clamp( yScrollOff, 0,maxScroll);
 		}
 		int butX=10;
@@ -307,15 +306,15 @@ public partial class MainLoop_Script : MonoBehaviour {
 		int terminate = numAchievements;
 
 		
-		float dragx = tch.dragRaw.y/2f; 
+		float dragY = tch.dragRaw.y/2f; 
 		if (shutOutTimer>0){
-			dragx = 0;
+			dragY = 0;
 			shutOutTimer -= Time.deltaTime;	
 		}
 
 		int ii=0;
-		int index1=0;
-		while( yOffset < screenHeight && index1<terminate ){
+		int row=0;
+		while( yOffset < screenHeight && row<terminate ){
 
 			if (yOffset + tempfloat > 0){
 
@@ -327,7 +326,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 				GUI.DrawTexture( new Rect(xoff,yOffset,backWidth,(int) (iconStoreBack.height*scale*butScale)),iconStoreBack);
 				
 				bool achievUnlocked =false;
-				if (achievCompleted[index1]>0) achievUnlocked=true;
+				if (achievCompleted[row]>0) achievUnlocked=true;
 				// debug_shop shows every achievement as unlocked. It only changes the display, not
 				// achievCompleted.
 				if (debug_shop) achievUnlocked=true;
@@ -354,7 +353,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 				
 				// The icon is half the row height and sits yBorder above the row's bottom. The
 				// description is placed to its right in a box about seven icons wide.
-				int qSize2 = (int)(backHeight*4/8); // achiev icon
+				int qSize2 = backHeight*4/8; // achiev icon
 				GUI.DrawTexture(new Rect(xoff+yBorder, yOffset+backHeight-(yBorder+qSize2), qSize2, qSize2 ),tex);
 				textStyle.normal.textColor = new Color(0,0,0,0.6f);
 				GUI.Label (new Rect( xoff+qSize2+yBorder*2, yOffset+backHeight-(yBorder+qSize2), qSize2*7-(yBorder*2), qSize2 ), new GUIContent (achievDescrip[ii]), textStyle );
@@ -363,16 +362,16 @@ public partial class MainLoop_Script : MonoBehaviour {
 				
 			}
 			ii++;
-			index1++;
+			row++;
 			yOffset += backHeight;
 		}
 		GUI.EndGroup();
 		
-		int maxScroll =(int) (listTopY + halfBackHeight +terminate*backHeight - screenHeight);
+		int maxScroll = listTopY + halfBackHeight +terminate*backHeight - screenHeight;
 		if (maxScroll<0)maxScroll=0;
 
 		if (tch.touchDrag){
-			yScrollOff += dragx;
+			yScrollOff += dragY;
 			yScrollOff =Mathf.Clamp( yScrollOff, 0,maxScroll);
 		}
 					
@@ -869,8 +868,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 		// Without an alias nothing is sent, and the status text tells the user.
 		if (GCplayerAlias != string.Empty) {
 	
-			NetworkReachability connect = Application.internetReachability;
-			if (connect ==  NetworkReachability.NotReachable){
+			if (Application.internetReachability ==  NetworkReachability.NotReachable){
 				Debug.Log("SaveMyGhostRaceToServer INTERNET NOT REACHABLE, exiting !");
 				newBestRace =false;
 				waitPostRace=false;

@@ -250,8 +250,7 @@ public partial class MainLoop_Script : MonoBehaviour
         {
             if (PlayerPrefs.HasKey(achievNames[i]))
             {
-                int myComp = PlayerPrefs.GetInt(achievNames[i]);
-                achievCompleted[i] = myComp;
+                achievCompleted[i] = PlayerPrefs.GetInt(achievNames[i]);
             }
             else
             {
@@ -329,9 +328,7 @@ public partial class MainLoop_Script : MonoBehaviour
             playerCar.playBackNum = numFrames;
 
             // The stored time is in hundredths of a second; e.g. 4523 becomes 45.23 seconds.
-            float mybt = mod_besttime;
-            mybt /= 100f;
-            bestRaceTime = mybt;
+            bestRaceTime = mod_besttime / 100f;
             logMessage("bestRaceTime=" + bestRaceTime);
             bestRaceString = getTimeText(bestRaceTime, false);
             gotRecord = true;
@@ -841,12 +838,12 @@ public partial class MainLoop_Script : MonoBehaviour
                 iCadeBinding.setActive(true);
             }
 
-            bool hasPaused = false;
+            bool leavingRace = false;
             // States 2, 3 and 10 count as leaving a race; only those reset race data and start an
             // interstitial on return to the menu.
-            hasPaused = (gameState == 2) || (gameState == 3) || (gameState == 10);
+            leavingRace = (gameState == 2) || (gameState == 3) || (gameState == 10);
 
-            if (hasPaused) {
+            if (leavingRace) {
                 if (newState == 0) {
                     sentScore = false;
                     cachedRace = false;

@@ -119,11 +119,11 @@ public partial class MainLoop_Script : MonoBehaviour {
         float xx = scrX - (gx*0.5f);
         // Keeps the header's width, left edge and height before gx, gy and x are reused for the
         // title, so the title can be placed at 4/20 across and 6/20 down the header.
-        int hg = (int)(gx) ; int by = x; float tt = gy;
+        int headerW = (int)(gx) ; int headerX = x; float headerH = gy;
         GUI.color = Color.white;
         gx = iconStoreTitle.width * scq * butScale;
         gy = iconStoreTitle.height * scq * butScale;
-        x = by + (hg*4/20); y = (int)tt*6/20;
+        x = headerX + (headerW*4/20); y = (int)headerH*6/20;
         textStyle.normal.textColor = Color.black;
         //nice black outline trick
         GUI.Label(new Rect(x+2, y-2, 250, 35), titleText, textStyle);
@@ -398,13 +398,13 @@ public partial class MainLoop_Script : MonoBehaviour {
                                 textStyle.normal.textColor = Color.black;
                                 GUI.Label(new Rect(x+(gx/4), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Color"), textStyle);
                                 GUI.Label(new Rect((x+gx*5/8), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Light"), textStyle);
-                                float value = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx/3, barSize), mod_hue, 0f, 1f, sliderStyle, thumbStyle);
-                                float value2 = GUI.HorizontalSlider( new Rect(x + gx*5/8, y+(int)gy-(barSize+bord), gx/3, barSize), mod_bright, 0f, 1f, sliderStyle, thumbStyle);
-                                if( value != mod_hue ){
+                                float newHue = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx/3, barSize), mod_hue, 0f, 1f, sliderStyle, thumbStyle);
+                                float newBright = GUI.HorizontalSlider( new Rect(x + gx*5/8, y+(int)gy-(barSize+bord), gx/3, barSize), mod_bright, 0f, 1f, sliderStyle, thumbStyle);
+                                if( newHue != mod_hue ){
                                     //prevent from slider slipping, and disables store sliding for extra precison
                                     ySlide = 0;
                                     shutOutTimer = 0.25f;
-                                    mod_hue = value;
+                                    mod_hue = newHue;
                                     // Assumes PlayerCarEmpty exists; the spoiler object is
                                     // optional and only recolored when found.
                                     GameObject t = GameObject.Find("PlayerCarEmpty");
@@ -414,10 +414,10 @@ public partial class MainLoop_Script : MonoBehaviour {
                                         o.SendMessageUpwards("SetVehicleColor");
                                     }
                                 }
-                                if( value2 != mod_bright ){
+                                if( newBright != mod_bright ){
                                     ySlide = 0;
                                     shutOutTimer = 0.25f;
-                                    mod_bright = value2;
+                                    mod_bright = newBright;
                                     GameObject t = GameObject.Find("PlayerCarEmpty");
                                     t.SendMessageUpwards("SetVehicleColor");
                                     GameObject o = GameObject.Find("PlayerCarSpoiler");
@@ -430,22 +430,22 @@ public partial class MainLoop_Script : MonoBehaviour {
                         case "steering":
                             GUI.Label(new Rect(x+(gx/4), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Slow"), textStyle);
                             GUI.Label(new Rect((x+gx*15/20), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Quick"), textStyle);
-                            float value5 = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_rack, 0f, 1f, sliderStyle, thumbStyle);
-                            if( value5 != mod_rack ){
+                            float newRack = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_rack, 0f, 1f, sliderStyle, thumbStyle);
+                            if( newRack != mod_rack ){
                                 ySlide = 0;
                                 shutOutTimer = 0.25f;
-                                mod_rack = value5;
+                                mod_rack = newRack;
                             }
                             break;
                         case "6802":
                             if( playerCar.carScript.tuneSpoiler ){
                                 GUI.Label(new Rect(x+(gx/4), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Speed"), textStyle);
                                 GUI.Label(new Rect((x+gx*15/20), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Grip"), textStyle);
-                                float value3 = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_spoiler, 0f, 1f, sliderStyle, thumbStyle);
-                                if( value3 != mod_spoiler ){
+                                float newSpoiler = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_spoiler, 0f, 1f, sliderStyle, thumbStyle);
+                                if( newSpoiler != mod_spoiler ){
                                     ySlide = 0;
                                     shutOutTimer = 0.25f;
-                                    mod_spoiler = value3;
+                                    mod_spoiler = newSpoiler;
                                     SetSpoilerAngle();
                                 }
                             }
@@ -453,9 +453,9 @@ public partial class MainLoop_Script : MonoBehaviour {
                         case "6803":
                             if( playerCar.carScript.tuneTires ){
                                 string[] texts = new string[]{ "Slick", "Road", "Dirt"};
-                                int value4 = GUI.SelectionGrid( new Rect(x+(gx/5), y+(int)gy-((barSize*2)+bord), gx*6/8, barSize*2 ), mod_tire, texts, texts.Length, fullSelect);
-                                if( value4 != mod_tire ){
-                                    mod_tire = value4;
+                                int newTire = GUI.SelectionGrid( new Rect(x+(gx/5), y+(int)gy-((barSize*2)+bord), gx*6/8, barSize*2 ), mod_tire, texts, texts.Length, fullSelect);
+                                if( newTire != mod_tire ){
+                                    mod_tire = newTire;
                                 }
                             }
                             break;
@@ -499,22 +499,22 @@ public partial class MainLoop_Script : MonoBehaviour {
                         case "6804":
                             GUI.Label(new Rect(x+(gx/4), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Track"), textStyle);
                             GUI.Label(new Rect((x+gx*12/20), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Off-Road"), textStyle);
-                            float value6 = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_susp, 0f, 1f, sliderStyle, thumbStyle);
-                            if( value6 != mod_susp ){
+                            float newSusp = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_susp, 0f, 1f, sliderStyle, thumbStyle);
+                            if( newSusp != mod_susp ){
                                 ySlide = 0;
                                 shutOutTimer = 0.25f;
-                                mod_susp = value6;
+                                mod_susp = newSusp;
                                 SetupSuspension();
                             }
                             break;
                         case "6805":
                             GUI.Label(new Rect(x+(gx/4), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Low"), textStyle);
                             GUI.Label(new Rect((x+gx*15/20), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("High"), textStyle);
-                            float value7 = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_ratio, 0f, 1f, sliderStyle, thumbStyle);
-                            if( value7 != mod_ratio ){
+                            float newRatio = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_ratio, 0f, 1f, sliderStyle, thumbStyle);
+                            if( newRatio != mod_ratio ){
                                 ySlide = 0;
                                 shutOutTimer = 0.25f;
-                                mod_ratio = value7;
+                                mod_ratio = newRatio;
                             }
                             break;
                         case "6806":
@@ -528,11 +528,11 @@ public partial class MainLoop_Script : MonoBehaviour {
                                 GUI.Label(new Rect((x+gx*15/20), y+(gy*2/5), (int)gx, (int)gy), new GUIContent("Rear"), textStyle);
                                 // Differential range is 0 to 0.7, not 0 to 1 like the other
                                 // sliders.
-                                float value9 = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_diff, 0f, 0.7f, sliderStyle, thumbStyle);
-                                if( value9 != mod_diff ){
+                                float newDiff = GUI.HorizontalSlider( new Rect(x + gx/4, y+(int)gy-(barSize+bord), gx*5/8, barSize), mod_diff, 0f, 0.7f, sliderStyle, thumbStyle);
+                                if( newDiff != mod_diff ){
                                     ySlide = 0;
                                     shutOutTimer = 0.25f;
-                                    mod_diff = value9;
+                                    mod_diff = newDiff;
                                 }
                             }
                             break;
@@ -567,7 +567,7 @@ public partial class MainLoop_Script : MonoBehaviour {
     {
         // Items are drawn before the header so the header and exit button sit on top of the
         // scrolled list.
-        int u = drawStoreItems();
+        drawStoreItems();
         //draw top bar
         bool res = drawStoreHeader("Garage");
         if( res ){
@@ -581,7 +581,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 
     public void RenderAchievements()
     {
-        int u = drawAchievements();
+        drawAchievements();
         //draw top bar
         bool res = drawStoreHeader("Achievements");
         if( res ){

@@ -551,7 +551,7 @@ public partial class MainLoop_Script : MonoBehaviour {
 		if(Screen.width > 2000) butScale = 2.0f;
 		else if(Screen.width > 1100) butScale = 1.2f;
 		else if(Screen.width > 800 ) butScale = 1.0f;
-		else butScale = (float)Screen.width/800.0f;
+		else butScale = Screen.width/800.0f;
 		
 		 lastTimeDiff  = 0f;
     	 menuIdleTime  = 0f;
@@ -957,7 +957,7 @@ public void logMessage(string message)
   // Stored times are in hundredths of a second. For example, 10000000 / 100 gives a bestRaceTime
   // of 100000 seconds, which stands for no record.
   mod_besttime   =   10000000;
-  bestRaceTime   =   (float) mod_besttime;
+  bestRaceTime   =   mod_besttime;
   bestRaceTime   /=  100.0f;
   mod_bestrace   =   "none";
   
