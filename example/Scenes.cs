@@ -373,11 +373,11 @@ public static class Scenes {
 		PlayerCar_Script car = g.AddComponent<PlayerCar_Script>();
 		SetLayer(g, 14);
 
-		GameObject sp2 = Shape("PlayerCarSpoiler", mount.transform.position, null, "Car Paint", new Vector3(1.4f, 0.1f, 0.4f), 14, true);
-		Rigidbody srb = sp2.AddComponent<Rigidbody>();
+		GameObject spoiler = Shape("PlayerCarSpoiler", mount.transform.position, null, "Car Paint", new Vector3(1.4f, 0.1f, 0.4f), 14, true);
+		Rigidbody srb = spoiler.AddComponent<Rigidbody>();
 		srb.isKinematic = true;
 		srb.useGravity = false;
-		sp2.AddComponent<CarWing_Script>().stickToObj = mount.transform;
+		spoiler.AddComponent<CarWing_Script>().stickToObj = mount.transform;
 
 		GameObject ghost = Obj("GhostCar", pos, null);
 		ghost.layer = 14;

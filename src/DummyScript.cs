@@ -221,18 +221,18 @@ public class DummyScript : MonoBehaviour
                     if (mousePos.x >= x && mousePos.x <= x + wid)
                         if (mousePos.y >= y && mousePos.y <= y + hi)
                         {
-                            int vaasa = 0;
+                            int mouseRes = 0;
                             if (Input.GetMouseButtonDown(0) == true)
                             {
                                 // Mouse returns 4 on the press frame and 2 while held, unlike the
                                 // 1, 2 or 3 from touches.
-                                vaasa += 2;
+                                mouseRes += 2;
                             }
                             if (Input.GetMouseButton(0) == true)
                             {
-                                vaasa += 2;
+                                mouseRes += 2;
                             }
-                            return vaasa;
+                            return mouseRes;
                         }
                 }
             }

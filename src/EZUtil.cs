@@ -219,7 +219,7 @@ public class EZUtil
 			WriteFile("Failed to get pointer to static: " + typeof(T).ToString() + "\r\nStack Trace: " + e.StackTrace);
 		}
 
-		return (T)pointer;
+		return pointer;
 	}
 
 

@@ -162,17 +162,17 @@ public class FastWheelScript : MonoBehaviour
 				Debug.Log(" " + finalForce);
 				
 
-			var tgf1 = 100.0f;
+			var skidThreshold = 100.0f;
 			
 			if(skidding)
-				tgf1 = 80.0f;	// lower the threshold above which we can skid
+				skidThreshold = 80.0f;	// lower the threshold above which we can skid
 			
 			// The cap is 10000, or 8000 while already skidding, so a skid keeps going at a lower
 			// force than started it.
-			tgf1 *= 100.0f;
-			if(Mathf.Abs(finalForce) > tgf1)
+			skidThreshold *= 100.0f;
+			if(Mathf.Abs(finalForce) > skidThreshold)
 			{
-				finalForce = (tgf1*Mathf.Sign(finalForce));
+				finalForce = (skidThreshold*Mathf.Sign(finalForce));
 				skidding = true;
 			}
 			else

@@ -244,7 +244,7 @@ public class SmoothFollowCam : MonoBehaviour
 		bool useForwardVector = false;
 		float speedMul = 1f;
 		Vector3 oldCamPos = transform.position;
-		Vector3 camToTarget = transform.position;
+		Vector3 rayStart = transform.position;
 
 		if (fellCam) {
 			// The fell camera drifts with its last velocity, with damping no lower than 0.5 per
@@ -262,7 +262,7 @@ public class SmoothFollowCam : MonoBehaviour
 			RaycastHit wallHit;       
 			// Only the chase views stop at terrain; the ray starts from the camera position before
 			// the move.
-			if (cameraSel > 0 && Physics.Raycast(camToTarget, amt, out wallHit, amt.magnitude + 0.3f, 1<<LayerMask.NameToLayer ("Terrain"))) {
+			if (cameraSel > 0 && Physics.Raycast(rayStart, amt, out wallHit, amt.magnitude + 0.3f, 1<<LayerMask.NameToLayer ("Terrain"))) {
 				transform.position = wallHit.point - camMove.normalized*0.3f;
 				camMove = Vector3.zero;
 			} 
@@ -273,7 +273,7 @@ public class SmoothFollowCam : MonoBehaviour
 		if (spinDragTimer > 0f)
 			spinDragTimer -= deltaTime;
 		
-		float currentHeight;
+		float currentDistance;
 		Quaternion currentRotation;
 		float hitCorOut = 0f;
 		bool useInCarView = false;
@@ -353,14 +353,14 @@ public class SmoothFollowCam : MonoBehaviour
 		// Set the height of the camera
 		// condition target distances based on all stuff
 		if( spinCam ){
-			currentHeight = distanceSpin;
+			currentDistance = distanceSpin;
 			wantedHeight = target.position.y + heightSpin;
 		}else if( useInCarView ){
-			currentHeight = distance[ cameraSel ] ;
+			currentDistance = distance[ cameraSel ] ;
 			wantedHeight = height[ cameraSel ] ;
 			hitCorOut = 0.5f;
 		}else{
-			currentHeight = distance[ cameraSel ] ;
+			currentDistance = distance[ cameraSel ] ;
 			wantedHeight = target.position.y + height[ cameraSel ] ;
 		}
 		wantedHeight += heightOffset;
@@ -407,9 +407,9 @@ public class SmoothFollowCam : MonoBehaviour
 		Vector3 cameraPosition = target.position;
 		
 		if( useForwardVector )
-			cameraPosition -= currentForward * currentHeight;
+			cameraPosition -= currentForward * currentDistance;
 		else
-			cameraPosition -= currentRotation * Vector3.forward * currentHeight;
+			cameraPosition -= currentRotation * Vector3.forward * currentDistance;
 			
 		// Set the height of the camera
 		cameraPosition.y = wantedHeight;
@@ -421,8 +421,8 @@ public class SmoothFollowCam : MonoBehaviour
 		float mag = targetToGround.magnitude;
 		targetToGround.Normalize();
 		// Mask 1 is the Default layer only, not the "Terrain" layer used by the fell camera.
-		int terrainLayer = 1;
-		if (Physics.Raycast( target.position, targetToGround, out hit, mag+1f, terrainLayer))
+		int defaultLayerMask = 1;
+		if (Physics.Raycast( target.position, targetToGround, out hit, mag+1f, defaultLayerMask))
 		{  // If found target on the ground:
 			// Only this terrain collider pulls the camera in, to 1 unit short of the hit.
 			if( hit.collider.name == "TERRAIN_DevilsPeak" ){

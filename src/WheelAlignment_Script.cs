@@ -111,28 +111,28 @@ public class WheelAlignment_Script : MonoBehaviour
         }
 
         // Tyre index: 0 normal, 1 dirt, 2 gravel, 3 ice; any other value uses the dirt table.
-        int tempSetting = gameManager.mod_tire;
+        int tireSetting = gameManager.mod_tire;
 
         // When tyre tuning is off, the car's fixed tyre replaces the menu setting.
         if (parentCar.carScript.tuneTires == false)
         {
-            tempSetting = parentCar.carScript.fixedTire;
+            tireSetting = parentCar.carScript.fixedTire;
         }
 
-        if (tempSetting == 1)
+        if (tireSetting == 1)
         {
             stiffMulTerr = parentCar.TerrainGripDirt[gripTex];
 
         }
-        else if (tempSetting == 2)
+        else if (tireSetting == 2)
         {
             stiffMulTerr = parentCar.TerrainGripGravel[gripTex];
         }
-        else if (tempSetting == 3)
+        else if (tireSetting == 3)
         {
             stiffMulTerr = parentCar.TerrainGripIce[gripTex];
         }
-        else if (tempSetting == 0)
+        else if (tireSetting == 0)
         {
             stiffMulTerr = parentCar.TerrainGrip[gripTex];
         }
@@ -161,7 +161,6 @@ public class WheelAlignment_Script : MonoBehaviour
         RaycastHit hit;
 
         Vector3 raySource = CorrespondingCollider.transform.TransformPoint(CorrespondingCollider.center);
-        Vector3 rayFrom = raySource;
 
         // Raycast skips layers 4 and 14 so those colliders never set the wheel position or
         // surface.
@@ -169,7 +168,7 @@ public class WheelAlignment_Script : MonoBehaviour
 
         // Ray length is suspension travel plus wheel radius, measured from the collider centre, so
         // it only hits ground the tyre can touch.
-        if (Physics.Raycast(rayFrom, -CorrespondingCollider.transform.up, out hit, CorrespondingCollider.suspensionDistance + CorrespondingCollider.radius, layerMask))
+        if (Physics.Raycast(raySource, -CorrespondingCollider.transform.up, out hit, CorrespondingCollider.suspensionDistance + CorrespondingCollider.radius, layerMask))
         {
             // Wheel centre sits one radius above the contact point; xOffset shifts it sideways
             // along the collider's right axis.

@@ -19,9 +19,9 @@ public class cloudSpread : MonoBehaviour
 		if(PE = GetComponent(typeof (ParticleEmitter)) as ParticleEmitter)
 		{
 			Particle[] particleArray = PE.particles;
- 			int num = particleArray.Length;
+ 			int particleCount = particleArray.Length;
  		
-		 	for (int i = 0; i < num; i++) 
+		 	for (int i = 0; i < particleCount; i++) 
 			{
 			 	particleArray[i].energy = 0.5f;
 			 	particleArray[i].energy += i % 16;

@@ -68,7 +68,7 @@ public class trackGenObject : MonoBehaviour {
 		}
 		foreach (Transform currObj in trackContainer.transform) {
 			
-			trackSegment segTrack = ((trackSegment)currObj.gameObject.GetComponent(typeof(trackSegment)) as trackSegment);
+			trackSegment segTrack = (trackSegment)currObj.gameObject.GetComponent(typeof(trackSegment));
 			if(segTrack != null && segTrack.segId == parentSegId) {
 			
 				MeshFilter currMeshF = (MeshFilter)currObj.gameObject.GetComponent(typeof(MeshFilter));
@@ -120,7 +120,7 @@ public class trackGenObject : MonoBehaviour {
 		
 		foreach (Transform currObj in trackContainer.transform) {
 			
-			trackSegment segTrack = ((trackSegment)currObj.gameObject.GetComponent(typeof(trackSegment)) as trackSegment);
+			trackSegment segTrack = (trackSegment)currObj.gameObject.GetComponent(typeof(trackSegment));
 			
 			if(segTrack != null) {
 				Vector3 distToSeg = (transform.position - currObj.position);

@@ -707,7 +707,7 @@ public class trackGenerator : MonoBehaviour {
 		float perc90 = (Mathf.PI * 0.5f);
 		float pi = Mathf.PI;
 		float pi2 = (Mathf.PI * 2f);
-		float pi25 = pi2+pi;
+		float pi3 = pi2+pi;
 		float qtr = 0.45f;
 		if (segID >= numTrackSegments) {
 			segID = numTrackSegments - 1;
@@ -718,7 +718,7 @@ public class trackGenerator : MonoBehaviour {
 		}
 		switch( secWhich ) {
 		case sections.dropLeft:
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -727,7 +727,7 @@ public class trackGenerator : MonoBehaviour {
 			}
 			break;
 		case sections.dropRight:
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -736,7 +736,7 @@ public class trackGenerator : MonoBehaviour {
 			}
 			break;
 		case sections.dropLeft_verge:
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -746,7 +746,7 @@ public class trackGenerator : MonoBehaviour {
 			}
 			break;
 		case sections.dropRight_verge:
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -780,41 +780,40 @@ public class trackGenerator : MonoBehaviour {
 			Yheight = 0.0f;
 			break;
 		case sections.valley_dipFloor:		// probably many combinations to come
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = Yheight * tweak_hump_multiply* 0.4f;
 			}
 			break;
 		case sections.valley_humpFloor:		// probably many combinations to come
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = -Yheight * tweak_hump_multiply * 0.3f;
 			}
 			break;	
 		case sections.valley_slight:		// probably many combinations to come
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
 			Yheight *= 0.5f;
 			break;
 		case sections.valley_slight_humpFloor:		// probably many combinations to come
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = -Yheight * tweak_hump_multiply * 0.2f;
 			}
 			Yheight *= 0.5f;
 			break;	
 		case sections.valley_slight_dipFloor:		// probably many combinations to come
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = Yheight * tweak_hump_multiply* 0.6f;
 			}
 			Yheight *= 0.5f;
 			break;
 		case sections.valley_bumpy_edges:		
-			float val = xLerp;
-			Yheight = Mathf.Sin(val * pi25) * 0.5f;
+			Yheight = Mathf.Sin(xLerp * pi3) * 0.5f;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -856,7 +855,7 @@ public class trackGenerator : MonoBehaviour {
 
 		case sections.valley:
 		default:
-			Yheight = Mathf.Sin(xLerp * pi25) - qtr;
+			Yheight = Mathf.Sin(xLerp * pi3) - qtr;
 			if (Yheight < 0) {
 				Yheight = 0f;
 			}
@@ -962,7 +961,7 @@ public class trackGenerator : MonoBehaviour {
 				}
 				float height = 0f;
 				Vector3 xOffset = new Vector3( x - numX/2f, 0f, 0);
-				float xLerp = (float)x /(float) (numX-1);
+				float xLerp = (float)x / (numX-1);
 				float height1;
 				float height2;
 				if (edgeZ) {
@@ -1081,7 +1080,7 @@ public class trackGenerator : MonoBehaviour {
 			// do a basic lighting
 			int index = 0;
 			for (int z1 = 0; z1 < numZ; z1++) {				// for each square along route, average height over cross section
-				for (int z2 = 0; z2 < numX; z2++) {
+				for (int x2 = 0; x2 < numX; x2++) {
 					float normVal = Vector3.Dot( -sunVec, mesh.mesh.normals[ index ] );
 					normVal = Mathf.Clamp01( normVal );
 					colors[ index ] = sunColor * normVal * lightIntensity + ambientCol;

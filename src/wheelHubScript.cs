@@ -41,30 +41,30 @@ public class wheelHubScript : MonoBehaviour
 
         //--------------------------------------------------------------------------------
         float pistonDist;
-        Vector3 axleForces;
+        Vector3 pistonDiff;
         // Piston starts pistonOffset along the axle from the hub, not at the hub centre.
         Vector3 pistonStart = transform.position + axle.forward * pistonOffset;
         if (pistonAlongZ)
         {
-            axleForces = pistonTargetTransform.position - pistonStart;//put start at end of axle eith offset added
-            pistonDist = axleForces.magnitude;
+            pistonDiff = pistonTargetTransform.position - pistonStart;//put start at end of axle eith offset added
+            pistonDist = pistonDiff.magnitude;
             piston.localScale = new Vector3(0.09f, 0.09f, pistonDist);
 
             //-----
             //f = f1 - f2, move to mid = middle of wherever we want f
-            piston.transform.position = pistonStart + axleForces * 0.5f; ;
-            piston.forward = axleForces.normalized;
+            piston.transform.position = pistonStart + pistonDiff * 0.5f; ;
+            piston.forward = pistonDiff.normalized;
         }
         else
         {
-            axleForces = pistonTargetTransform.position - pistonStart;//put start at end of axle eith offset added
-            pistonDist = axleForces.magnitude;
+            pistonDiff = pistonTargetTransform.position - pistonStart;//put start at end of axle eith offset added
+            pistonDist = pistonDiff.magnitude;
             //transform.right direction, orient upvector so we look at target
             piston.transform.localScale = new Vector3(0.13f, pistonDist, 0.13f);
 
             //f = f1 - f2, move to mid = middle of wherever we want f
-            piston.transform.position = pistonStart + axleForces * 0.5f; ;
-            piston.up = axleForces.normalized;
+            piston.transform.position = pistonStart + pistonDiff * 0.5f; ;
+            piston.up = pistonDiff.normalized;
         }
     }
 
